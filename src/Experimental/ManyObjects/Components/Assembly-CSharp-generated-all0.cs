@@ -242,8 +242,8 @@ namespace Game.Modules.Painting.Components
     {
         public global::Unity.NetCode.NetworkTick Tick;
 
-        public global::Game.Modules.Painting.PaintingProcess Process;
+        public global::Game.Modules.Painting.Components.PaintingProcess Process;
 
-        public global::Game.Modules.Painting.PaintingState State;
+        public global::Game.Modules.Painting.Components.PaintingState State;
     }
 }

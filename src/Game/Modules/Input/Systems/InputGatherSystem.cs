@@ -36,6 +36,31 @@ namespace Game.Modules.Input.Systems
             Enabled = true;
         }
 
+        protected override void OnUpdate()
+        {
+            // A new input target tick starts a fresh accumulator; until then every frame adds to it.
+            var inputTargetTick = SystemAPI.GetSingleton<NetworkTime>().InputTargetTick;
+            if (!_lastInputTargetTick.IsValid || inputTargetTick.IsNewerThan(_lastInputTargetTick))
+            {
+                _lastInputTargetTick = inputTargetTick;
+                _inputAccumulator = default;
+            }
+
+            _inputAccumulator.LookDelta += ScaleMouseLookInput(_inputProvider.Look.ReadValue<Vector2>());
+            Set(ref _inputAccumulator.MoveForward, _inputProvider.MoveForward.IsPressed());
+            Set(ref _inputAccumulator.MoveBackward, _inputProvider.MoveBackward.IsPressed());
+            Set(ref _inputAccumulator.MoveLeft, _inputProvider.MoveLeft.IsPressed());
+            Set(ref _inputAccumulator.MoveRight, _inputProvider.MoveRight.IsPressed());
+            Set(ref _inputAccumulator.MoveUp, _inputProvider.MoveUp.IsPressed());
+            Set(ref _inputAccumulator.MoveDown, _inputProvider.MoveDown.IsPressed());
+            Set(ref _inputAccumulator.MoveFast, _inputProvider.MoveFast.IsPressed());
+            Set(ref _inputAccumulator.Paint, _inputProvider.Paint.IsPressed());
+            Set(ref _inputAccumulator.NextColor, _inputProvider.NextColor.WasPressedThisFrame());
+
+            foreach (var playerInput in SystemAPI.Query<RefRW<PlayerInput>>().WithAll<GhostOwnerIsLocal>())
+                playerInput.ValueRW = _inputAccumulator;
+        }
+
         private float2 ScaleMouseLookInput(Vector2 value)
         {
             return (float2)(value * LookMouseSensitivityBaseScale);

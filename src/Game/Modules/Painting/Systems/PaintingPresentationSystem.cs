@@ -1,4 +1,5 @@
 using Game.Modules.Painting.Components;
+using Game.Modules.Painting.Utility;
 using Unity.Entities;
 using Unity.Burst;
 using Unity.Collections;
@@ -37,6 +38,8 @@ namespace Game.Modules.Painting.Systems
         [BurstCompile]
         public void OnUpdate(ref SystemState state)
         {
+            var configuration = SystemAPI.GetSingleton<UCPC>();
+
             // we loop through to change the values on the entities here
             foreach (var (baseColor, color, spreadOrigin, spreadRadius, paintingState) 
                      in SystemAPI.Query<RefRW<MaterialPropertyBaseColor>, RefRW<MaterialPropertyPaintColor>, RefRW<MaterialPropertyPaintSpreadOrigin>, RefRW<MaterialPropertyPaintSpreadRadius>, RefRO<PaintingState>>().WithChangeFilter<PaintingState>())
@@ -44,16 +47,16 @@ namespace Game.Modules.Painting.Systems
                 // The change filter works per chunk, so unchanged entities sharing a chunk with a
                 // changed one are rewritten too; the writes just copy state, so repeating them is
                 // harmless.
-                baseColor.ValueRW.Value = paintingState.ValueRO.baseColor;
+                baseColor.ValueRW.Value = paintingState.ValueRO.BaseColor.ToLinear();
                 
-                // The paint colour is stored in another form and converted to float4 here for the
-                // material property.
-                color.ValueRW.Value = paintingState.ValueRO.paintColor.ToFloat4();
+                // The colours are stored as Rgb24 and converted to linear float3 for the material
+                // properties, as the bakers write them.
+                color.ValueRW.Value = paintingState.ValueRO.Color.ToLinear();
                 
-                spreadOrigin.ValueRW.Value = paintingState.ValueRO.spreadOrigin;
+                spreadOrigin.ValueRW.Value = paintingState.ValueRO.Origin;
 
                 // Only entities with all four material properties and a PaintingState are visited.
-                spreadRadius.ValueRW.Value = paintingState.ValueRO.spreadRadius;
+                spreadRadius.ValueRW.Value = EaseUtility.Evaluate(configuration.SpreadEase, paintingState.ValueRO.Progress);
             }
         }
     }

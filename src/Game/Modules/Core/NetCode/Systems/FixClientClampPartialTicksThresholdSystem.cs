@@ -16,5 +16,13 @@ namespace Game.Modules.Core.NetCode.Systems
             RequireForUpdate<ClientServerTickRate>();
             RequireForUpdate<NetworkStreamInGame>();
         }
+
+        protected override void OnUpdate()
+        {
+            // 5: a frame ending within 5% of a full tick is treated as that full tick, so the
+            // client does not predict a sliver of a partial tick and jitter around the tick edge.
+            SystemAPI.GetSingletonRW<ClientServerTickRate>().ValueRW.ClampPartialTicksThreshold = 5;
+            Enabled = false;
+        }
     }
 }

@@ -46,9 +46,11 @@ namespace Game.Modules.Player.Movement.FreeFly.Systems
 				float3 forward = transform.ValueRO.Forward();
 				float3 right = transform.ValueRO.Right();
 
-				bool wishDir = inputData.ValueRO.Forward || inputData.ValueRO.Back || inputData.ValueRO.Left || inputData.ValueRO.Right;
+				var input = inputData.ValueRO;
+				bool wishDir = input.MoveForward || input.MoveBackward || input.MoveLeft || input.MoveRight;
+				float3 movement = new float3((input.MoveRight ? 1 : 0) - (input.MoveLeft ? 1 : 0), 0, (input.MoveForward ? 1 : 0) - (input.MoveBackward ? 1 : 0));
 
-				float3 wishAccel = inputData.ValueRO.Movement.z * forward + inputData.ValueRO.Movement.x * right;
+				float3 wishAccel = movement.z * forward + movement.x * right;
 
 				// Физика из quake
 				float speed = math.length(state_.ValueRO.Velocity);
@@ -88,7 +90,7 @@ namespace Game.Modules.Player.Movement.FreeFly.Systems
 
 				// Look input is scaled by 0.25 degrees per unit; y drives pitch and x drives yaw,
 				// applied in local space.
-				Quaternion rot =  Quaternion.Euler(inputData.ValueRO.AxesToSend.y*0.25f, inputData.ValueRO.AxesToSend.x*0.25f, 0);
+				Quaternion rot =  Quaternion.Euler(inputData.ValueRO.LookDelta.y*0.25f, inputData.ValueRO.LookDelta.x*0.25f, 0);
 				transform.ValueRW.Rotation = math.mul(transform.ValueRW.Rotation, rot);
 				// Uses the velocity already updated this step.
 				transform.ValueRW.Position += state_.ValueRO.Velocity * deltaTime;

@@ -258,7 +258,7 @@ namespace Game.Modules.Application
                     ApplicationStatus.StartingSession => InputService.InputMode.UI,
                     ApplicationStatus.InSession => applicationState.IsSessionMenuOpen
                         ? InputService.InputMode.UI
-                        : InputService.InputMode.Game,
+                        : InputService.InputMode.Gameplay,
                     ApplicationStatus.StoppingSession => InputService.InputMode.None,
                     _ => throw new ArgumentOutOfRangeException(
                         "Invalid application status: " + applicationState.Status

@@ -272,7 +272,7 @@ namespace Game.Modules.Session
             await _LoadEntitySceneAndWaitForCompletionAsync(_clientWorld, _serviceConfiguration.DefaultLevel, cancellationToken);
             cancellationToken.ThrowIfCancellationRequested();
 
-            await _RequestEnterGameAndWaitForCompletionAsync(_clientWorld, Application.isEditor ? "EditorPlayer" : "Player", cancellationToken);
+            await _RequestEnterGameAndWaitForCompletionAsync(_clientWorld, UnityEngine.Application.isEditor ? "EditorPlayer" : "Player", cancellationToken);
             cancellationToken.ThrowIfCancellationRequested();
 
             // Disconnect and session-closing handlers are attached only after entering the game

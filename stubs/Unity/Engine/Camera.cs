@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.Camera and the collider components: scene data, no rendering or physics of their own.
+namespace UnityEngine
+{
+    public partial class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public static Camera main
+        {
+            get
+            {
+                foreach (var go in GameObject.s_All.ToArray())
+                    if (go.IsLive && go.activeInHierarchy && go.tag == "MainCamera")
+                        foreach (var c in go.m_Components) if (c is Camera cam && !cam.m_Destroyed && cam.enabled) return cam;
+                return null;
+            }
+        }
+    }
+
+    public partial class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+    }
+
+    public partial class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; } = Vector3.zero;
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+}

@@ -1,0 +1,49 @@
+// Stand-in for UnityEngine.Object: named engine objects with destroy and the engine's null check.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public partial class Object
+    {
+        static int s_NextId;
+        readonly int m_InstanceId = ++s_NextId;
+        internal bool m_Destroyed;
+        string m_Name = "";
+
+        public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
+        public int GetInstanceID() => m_InstanceId;
+        public override int GetHashCode() => m_InstanceId;
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
+        public override string ToString() => $"{name} ({GetType().FullName})";
+
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            if (ReferenceEquals(a, b)) return true;
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return false;
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            if (t > 0f) { PlayerLoop.DelayedDestroy(obj, t); return; }
+            obj.DestroyNow();
+        }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
+        public static void DontDestroyOnLoad(Object target) { }
+        internal virtual void DestroyNow() => m_Destroyed = true;
+
+        public static T FindAnyObjectByType<T>() where T : Object
+        {
+            foreach (var go in GameObject.s_All.ToArray())
+                if (go.IsLive) foreach (var c in go.m_Components) if (c is T t && !c.m_Destroyed) return t;
+            return null;
+        }
+    }
+}

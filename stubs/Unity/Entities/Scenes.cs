@@ -1,0 +1,118 @@
+// Stand-in for Unity.Scenes and Unity.Entities.Serialization: EntitySceneReference and SceneSystem streaming baked sub-scenes into a world.
+using System;
+using System.Collections.Generic;
+using Unity.Entities;
+using UnityEngine.SceneManagement;
+
+namespace Unity.Entities.Serialization
+{
+    [Serializable]
+    public struct EntitySceneReference : IEquatable<EntitySceneReference>
+    {
+        internal Scene m_Scene;
+        public EntitySceneReference(Scene scene) { m_Scene = scene; }
+        public bool IsReferenceValid => m_Scene.IsValid();
+        public bool Equals(EntitySceneReference o) => m_Scene == o.m_Scene;
+        public override bool Equals(object o) => o is EntitySceneReference r && Equals(r);
+        public override int GetHashCode() => m_Scene.GetHashCode();
+        public override string ToString() => m_Scene.IsValid() ? $"EntitySceneReference({m_Scene.name})" : "EntitySceneReference(none)";
+    }
+}
+
+namespace Unity.Scenes
+{
+    using Unity.Entities.Serialization;
+
+    public struct SceneReference : IComponentData { public int SceneHandle; }
+    public struct RequestSceneLoaded : IComponentData { public SceneLoadFlags LoadFlags; }
+
+    [Flags]
+    public enum SceneLoadFlags { DisableAutoLoad = 2, BlockOnStreamIn = 4, NewInstance = 8, BlockOnImport = 16 }
+
+    internal struct SceneLoadRecord : IComponentData
+    {
+        internal Scene Scene;
+        internal SceneSystem.SceneStreamingState State;
+        internal List<Entity> Entities;
+        public override string ToString() => $"{Scene.name}: {State}";
+    }
+
+    [UpdateInGroup(typeof(InitializationSystemGroup))]
+    [WorldSystemFilter(WorldSystemFilterFlags.All)]
+    public partial struct SceneSystem : ISystem
+    {
+        public enum SceneStreamingState
+        {
+            Unloaded, Unloading, LoadingSceneHeader, LoadedSceneHeader, LoadingSectionEntities, LoadedSectionEntities,
+            LoadedSuccessfully, LoadedWithSectionErrors, FailedLoadingSceneHeader,
+        }
+        public struct LoadParameters { public SceneLoadFlags Flags; public bool AutoLoad; public int Priority; }
+        [Flags] public enum UnloadParameters { Default = 0, DestroySceneProxyEntity = 2, DestroySectionProxyEntities = 4, DestroyMetaEntities = 8 }
+
+        internal static event Action<World, Scene, List<Entity>> Baked;
+
+        public static Entity LoadSceneAsync(WorldUnmanaged world, EntitySceneReference sceneReference, LoadParameters parameters = default)
+        {
+            var em = world.EntityManager;
+            var e = em.CreateEntity();
+            var scene = sceneReference.m_Scene;
+            em.SetName(e, $"Scene: {scene.name}");
+            em.AddComponentData(e, new SceneReference { SceneHandle = scene.handle });
+            em.AddComponentData(e, new RequestSceneLoaded { LoadFlags = parameters.Flags });
+            em.AddComponentDataAny(e, new SceneLoadRecord
+            {
+                Scene = scene,
+                State = scene.IsValid() ? SceneStreamingState.LoadingSceneHeader : SceneStreamingState.FailedLoadingSceneHeader,
+                Entities = new List<Entity>(),
+            });
+            return e;
+        }
+
+        public static SceneStreamingState GetSceneStreamingState(WorldUnmanaged world, Entity sceneEntity)
+        {
+            var em = world.EntityManager;
+            if (!em.Exists(sceneEntity) || !em.HasComponent<SceneLoadRecord>(sceneEntity)) return SceneStreamingState.Unloaded;
+            return em.GetComponentDataAny<SceneLoadRecord>(sceneEntity).State;
+        }
+
+        public static bool IsSceneLoaded(WorldUnmanaged world, Entity sceneEntity) => GetSceneStreamingState(world, sceneEntity) == SceneStreamingState.LoadedSuccessfully;
+
+        public static void UnloadScene(WorldUnmanaged world, Entity sceneEntity, UnloadParameters parameters = UnloadParameters.Default)
+        {
+            var em = world.EntityManager;
+            if (!em.Exists(sceneEntity) || !em.HasComponent<SceneLoadRecord>(sceneEntity)) return;
+            var rec = em.GetComponentDataAny<SceneLoadRecord>(sceneEntity);
+            foreach (var e in rec.Entities) if (em.Exists(e)) em.DestroyEntity(e);
+            rec.Entities.Clear();
+            rec.State = SceneStreamingState.Unloaded;
+            em.SetComponentDataAny(sceneEntity, rec);
+            em.RemoveComponent<RequestSceneLoaded>(sceneEntity);
+            if ((parameters & UnloadParameters.DestroySceneProxyEntity) != 0) em.DestroyEntity(sceneEntity);
+        }
+
+        public void OnUpdate(ref SystemState state)
+        {
+            var em = state.EntityManager;
+            foreach (var e in em.GetEntitiesWith(TypeManager.GetTypeIndex<SceneLoadRecord>()))
+            {
+                var rec = em.GetComponentDataAny<SceneLoadRecord>(e);
+                switch (rec.State)
+                {
+                    case SceneStreamingState.LoadingSceneHeader:
+                        rec.State = rec.Scene.IsValid() ? SceneStreamingState.LoadingSectionEntities : SceneStreamingState.FailedLoadingSceneHeader;
+                        break;
+                    case SceneStreamingState.LoadingSectionEntities:
+                        var ctx = new BakingContext(em, rec.Scene);
+                        try { ctx.BakeScene(); }
+                        catch (Exception ex) { ctx.Errors++; UnityEngine.Debug.LogException(ex); }
+                        rec.Entities.AddRange(ctx.Created);
+                        rec.State = ctx.Errors == 0 ? SceneStreamingState.LoadedSuccessfully : SceneStreamingState.LoadedWithSectionErrors;
+                        try { Baked?.Invoke(state.World, rec.Scene, ctx.Created); } catch (Exception ex) { UnityEngine.Debug.LogException(ex); }
+                        break;
+                    default: continue;
+                }
+                em.SetComponentDataAny(e, rec);
+            }
+        }
+    }
+}

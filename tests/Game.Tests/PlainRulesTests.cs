@@ -14,6 +14,7 @@ namespace Game.Tests
         [InlineData("::1", "::1", 7979)]
         [InlineData("[::1]:8000", "::1", 8000)]
         [InlineData("[::1]", "::1", 7979)]
+        [InlineData("127.0.0.1:8000", "127.0.0.1", 8000)]
         [InlineData(" example.org:1234 ", "example.org", 1234)]
         [InlineData("localhost", "localhost", 7979)]
         public void ServerAddressAcceptsHostsAndPorts(string input, string host, int port)
@@ -55,7 +56,7 @@ namespace Game.Tests
             }
 
             Assert.Equal(new Rgb24(128, 0, 255), Rgb24.FromSrgb(new float3(0.5f, -1f, 2f)));
-            Assert.Equal(0.214f, new Rgb24(128, 128, 128).ToLinear().x, 2);
+            Assert.InRange(new Rgb24(128, 128, 128).ToLinear().x, 0.215f, 0.217f);
         }
 
         [Fact]

@@ -34,37 +34,29 @@ namespace Unity.AppUI.UI
             }
         }
 
-        public int primaryActionId { get; private set; } = -1;
-        public int secondaryActionId { get; private set; } = -1;
-        public int cancelActionId { get; private set; } = -1;
-        public bool hasCancelAction => _cancel != null;
-
         public void SetPrimaryAction(int actionId, string title, Action action = null)
         {
-            primaryActionId = actionId;
-            SetAction(ref _primary, "appui-dialog__primary-action", title, action, DismissType.Action);
+            SetAction(ref _primary, actionId, "appui-dialog__primary-action", title, action, DismissType.Action);
         }
 
         public void SetSecondaryAction(int actionId, string title, Action action = null)
         {
-            secondaryActionId = actionId;
-            SetAction(ref _secondary, "appui-dialog__secondary-action", title, action, DismissType.Action);
+            SetAction(ref _secondary, actionId, "appui-dialog__secondary-action", title, action, DismissType.Action);
         }
 
         public void SetCancelAction(int actionId, string title, Action action = null)
         {
-            cancelActionId = actionId;
-            SetAction(ref _cancel, "appui-dialog__cancel-action", title, action, DismissType.Cancel);
+            SetAction(ref _cancel, actionId, "appui-dialog__cancel-action", title, action, DismissType.Cancel);
         }
 
-        void SetAction(ref Button slot, string buttonName, string title, Action action, DismissType dismissType)
+        void SetAction(ref Button slot, int actionId, string buttonName, string title, Action action, DismissType dismissType)
         {
             slot?.RemoveFromHierarchy();
-            var button = new Button { name = buttonName, title = title };
+            var button = new Button { name = buttonName, title = title, userData = actionId };
             button.clicked += () =>
             {
-                action?.Invoke();
-                Close(dismissType);
+                try { action?.Invoke(); }
+                finally { Close(dismissType); }
             };
             slot = button;
             // Cancel sits first, then secondary, then primary.
@@ -108,12 +100,9 @@ namespace Unity.AppUI.UI
         readonly ModalLayer _layer;
         Focusable _previousFocus;
 
-        public VisualElement referenceView { get; }
-        public VisualElement contentView { get; }
-        public VisualElement view => _layer;
-        public bool isShown { get; private set; }
+        readonly VisualElement referenceView, contentView;
+        bool isShown;
 
-        public event Action<Modal> shown;
         public event Action<Modal, DismissType> dismissed;
 
         Modal(VisualElement referenceView, VisualElement content)
@@ -138,7 +127,6 @@ namespace Unity.AppUI.UI
             _layer.StretchToParentSize();
             _previousFocus = _layer.focusController?.focusedElement;
             _layer.Focus();
-            shown?.Invoke(this);
         }
 
         public void Dismiss(DismissType reason = DismissType.Manual)
@@ -149,8 +137,12 @@ namespace Unity.AppUI.UI
             var previous = _previousFocus as VisualElement;
             _previousFocus = null;
             dismissed?.Invoke(this, reason);
-            // Focus goes back to where it was before the modal, unless a dismissed handler moved it.
-            if (previous != null && previous.canGrabFocus && previous.focusController?.focusedElement == null) previous.Focus();
+            // Unless a dismissed handler moved it, focus goes back to where it was before the modal,
+            // or else to the closest focusable element from the reference view up.
+            if (UIRuntime.Root.focusController?.focusedElement != null) return;
+            if (previous is { canGrabFocus: true }) { previous.Focus(); return; }
+            for (var e = referenceView; e != null; e = e.parent)
+                if (e.canGrabFocus) { e.Focus(); return; }
         }
 
         void OnNavigationCancel(NavigationCancelEvent evt)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using UnityEngine;
 using UnityEngine.UIElements;
 
 namespace Unity.AppUI.UI
@@ -45,7 +46,8 @@ namespace Unity.AppUI.UI
         void OnClick(EventBase evt)
         {
             if (!enabledInHierarchy) return;
-            clicked?.Invoke();
+            try { clicked?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 
@@ -88,7 +90,11 @@ namespace Unity.AppUI.UI
             if (!enabledInHierarchy) return $"{label} is disabled; nothing typed";
             if (!TryParse(text, out var parsed)) return $"'{text}' is not a valid {typeof(TValue).Name} for {label}";
             var evt = new ChangingEvent<TValue> { previousValue = _value, newValue = parsed, target = this };
-            foreach (var callback in _changing.ToArray()) callback(evt);
+            foreach (var callback in _changing.ToArray())
+            {
+                try { callback(evt); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             value = parsed;
             return $"{label} = {value}" + (this is TextField { invalid: true } ? " (invalid)" : "");
         }
@@ -115,6 +121,8 @@ namespace Unity.AppUI.UI
             get => _invalid;
             set { _invalid = value; EnableInClassList("is-invalid", value); }
         }
+
+        public override void SetValueWithoutNotify(string newValue) => base.SetValueWithoutNotify(newValue ?? "");
 
         protected override void OnValueSet()
         {

@@ -1,10 +1,8 @@
 // Stand-in for UnityEngine.Awaitable: awaitables resumed by the player loop, and their async method builders.
 using System;
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -18,7 +16,6 @@ namespace UnityEngine
         internal IAsyncStateMachine m_Box;
         internal Action m_MoveNext;
         CancellationTokenRegistration m_Registration;
-        internal double m_WakeTime;
 
         public bool IsCompleted { get { lock (m_Lock) return m_Completed; } }
 
@@ -52,8 +49,6 @@ namespace UnityEngine
             m_Error?.Throw();
         }
 
-        public void Cancel() => Complete(new OperationCanceledException());
-
         internal void WatchCancellation(CancellationToken token)
         {
             if (!token.CanBeCanceled) return;
@@ -65,20 +60,6 @@ namespace UnityEngine
 
         public static Awaitable NextFrameAsync(CancellationToken cancellationToken = default) => PlayerLoop.Schedule(PlayerLoop.s_NextFrame, cancellationToken);
         public static Awaitable EndOfFrameAsync(CancellationToken cancellationToken = default) => PlayerLoop.Schedule(PlayerLoop.s_EndOfFrame, cancellationToken);
-        public static Awaitable FixedUpdateAsync(CancellationToken cancellationToken = default) => NextFrameAsync(cancellationToken);
-        public static Awaitable WaitForSecondsAsync(float seconds, CancellationToken cancellationToken = default)
-        {
-            var a = PlayerLoop.Schedule(PlayerLoop.s_Timed, cancellationToken, Time.timeAsDouble + seconds);
-            return a;
-        }
-        public static Awaitable MainThreadAsync() => PlayerLoop.IsMainThread ? Completed() : PlayerLoop.Schedule(PlayerLoop.s_NextFrame, default);
-        public static Awaitable BackgroundThreadAsync()
-        {
-            var a = new Awaitable();
-            ThreadPool.QueueUserWorkItem(_ => a.Complete(null));
-            return a;
-        }
-        internal static Awaitable Completed() { var a = new Awaitable(); a.Complete(null); return a; }
 
         public readonly struct Awaiter : ICriticalNotifyCompletion
         {
@@ -107,49 +88,10 @@ namespace UnityEngine
                 => awaiter.UnsafeOnCompleted(Task.MoveNextAction(ref stateMachine));
         }
 
-        public struct AwaitableAsyncMethodBuilder<T>
-        {
-            Awaitable<T> m_Task;
-            public static AwaitableAsyncMethodBuilder<T> Create() => new AwaitableAsyncMethodBuilder<T> { m_Task = new Awaitable<T>() };
-            public Awaitable<T> Task => m_Task ??= new Awaitable<T>();
-            public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => stateMachine.MoveNext();
-            public void SetStateMachine(IAsyncStateMachine stateMachine) { }
-            public void SetResult(T result) => Task.SetResult(result);
-            public void SetException(Exception exception) => Task.SetException(exception);
-            public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-                where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine
-                => awaiter.OnCompleted(Task.m_Core.MoveNextAction(ref stateMachine));
-            public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-                where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine
-                => awaiter.UnsafeOnCompleted(Task.m_Core.MoveNextAction(ref stateMachine));
-        }
-
         internal Action MoveNextAction<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
         {
             if (m_MoveNext == null) { m_Box = stateMachine; m_MoveNext = m_Box.MoveNext; }
             return m_MoveNext;
-        }
-    }
-
-    [AsyncMethodBuilder(typeof(Awaitable.AwaitableAsyncMethodBuilder<>))]
-    public partial class Awaitable<T>
-    {
-        internal readonly Awaitable m_Core = new Awaitable();
-        T m_Result;
-        public bool IsCompleted => m_Core.IsCompleted;
-        public void Cancel() => m_Core.Cancel();
-        internal void SetResult(T result) { m_Result = result; m_Core.Complete(null); }
-        internal void SetException(Exception e) => m_Core.Complete(e);
-        public Awaiter GetAwaiter() => new Awaiter(this);
-
-        public readonly struct Awaiter : ICriticalNotifyCompletion
-        {
-            readonly Awaitable<T> m_A;
-            internal Awaiter(Awaitable<T> a) { m_A = a; }
-            public bool IsCompleted => m_A.IsCompleted;
-            public T GetResult() { m_A.m_Core.GetResultCore(); return m_A.m_Result; }
-            public void OnCompleted(Action continuation) => m_A.m_Core.OnCompleted(continuation);
-            public void UnsafeOnCompleted(Action continuation) => m_A.m_Core.OnCompleted(continuation);
         }
     }
 }

@@ -3,9 +3,6 @@ namespace UnityEngine
 {
     public partial class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public static Camera main
         {
             get
@@ -20,8 +17,6 @@ namespace UnityEngine
 
     public partial class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public partial class BoxCollider : Collider

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -76,11 +75,6 @@ namespace UnityEngine
     public partial class MonoBehaviour : Behaviour
     {
         static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
-        CancellationTokenSource m_DestroyCts;
-
-        public CancellationToken destroyCancellationToken => (m_DestroyCts ??= new CancellationTokenSource()).Token;
-        public bool useGUILayout { get; set; } = true;
-
         internal static MethodInfo FindMessage(Type type, string message)
         {
             lock (s_Messages)
@@ -102,10 +96,6 @@ namespace UnityEngine
             return true;
         }
 
-        internal override void OnLifecycle(string message)
-        {
-            if (message == "OnDestroy" && m_DestroyCts != null) { try { m_DestroyCts.Cancel(); } catch (Exception e) { Debug.LogException(e); } }
-            SendMessageNow(message);
-        }
+        internal override void OnLifecycle(string message) => SendMessageNow(message);
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal SceneData m_Scene;
         bool m_ActiveSelf = true;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
@@ -21,7 +20,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            m_Scene = SceneManager.s_Active ?? SceneManager.MainScene;
+            m_Scene = SceneManager.MainScene;
             s_All.Add(this);
             transform = new Transform();
             transform.m_GameObject = this;
@@ -88,12 +87,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
         public T GetComponentInChildren<T>() { var a = GetComponentsInChildren<T>(); return a.Length > 0 ? a[0] : default; }
         public T[] GetComponentsInChildren<T>()
         {
@@ -105,18 +98,6 @@ namespace UnityEngine
         {
             for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
             return default;
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in s_All) if (go.IsLive && go.activeInHierarchy && go.name == name) return go;
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in s_All) if (go.IsLive && go.activeInHierarchy && go.tag == tag) return go;
-            return null;
         }
 
         internal override void DestroyNow()

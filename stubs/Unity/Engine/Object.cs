@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Object: named engine objects with destroy and the engine's null check.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,7 +10,6 @@ namespace UnityEngine
         string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-        public int GetInstanceID() => m_InstanceId;
         public override int GetHashCode() => m_InstanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
         public override string ToString() => $"{name} ({GetType().FullName})";
@@ -28,22 +25,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
-        {
-            if (IsNull(obj)) return;
-            if (t > 0f) { PlayerLoop.DelayedDestroy(obj, t); return; }
-            obj.DestroyNow();
-        }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
-        public static void DontDestroyOnLoad(Object target) { }
+        public static void Destroy(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         internal virtual void DestroyNow() => m_Destroyed = true;
-
-        public static T FindAnyObjectByType<T>() where T : Object
-        {
-            foreach (var go in GameObject.s_All.ToArray())
-                if (go.IsLive) foreach (var c in go.m_Components) if (c is T t && !c.m_Destroyed) return t;
-            return null;
-        }
     }
 }

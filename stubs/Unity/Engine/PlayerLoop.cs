@@ -41,48 +41,40 @@ namespace UnityEngine
     {
         public static bool ExitProcessOnQuit { get; set; } = true;
         public static bool QuitRequested => s_QuitDone || s_QuitPending;
-        public static bool IsStarted => s_Started;
-        public static int TargetFrameRate { get; set; } = 60;
+        const int TargetFrameRate = 60;
 
         internal static bool s_Started, s_SceneAwake, s_QuitPending, s_QuitDone, s_InFrame;
         internal static readonly List<Behaviour> s_Behaviours = new List<Behaviour>();
-        internal static List<Awaitable> s_NextFrame = new List<Awaitable>(), s_EndOfFrame = new List<Awaitable>(), s_Timed = new List<Awaitable>();
+        internal static List<Awaitable> s_NextFrame = new List<Awaitable>(), s_EndOfFrame = new List<Awaitable>();
         static readonly object s_ListLock = new object();
         static MainThreadSynchronizationContext s_Context = new MainThreadSynchronizationContext();
         static SynchronizationContext s_PreviousContext;
         static Thread s_MainThread;
         static double s_LastFrameStart = -1;
-        static readonly List<(Object, double)> s_DelayedDestroy = new List<(Object, double)>();
 
         internal static bool IsMainThread => s_MainThread == null || Thread.CurrentThread == s_MainThread;
-        public static event Action BeforeFrame;
         public static event Action AfterFrame;
 
         internal static void Post(Action action) => s_Context.Post(_ => action(), null);
 
-        internal static Awaitable Schedule(List<Awaitable> list, CancellationToken token, double wakeTime = 0)
+        internal static Awaitable Schedule(List<Awaitable> list, CancellationToken token)
         {
-            var a = new Awaitable { m_WakeTime = wakeTime };
+            var a = new Awaitable();
             lock (s_ListLock) list.Add(a);
             a.WatchCancellation(token);
             return a;
         }
 
-        static void Resume(ref List<Awaitable> list, Func<Awaitable, bool> ready = null)
+        static void Resume(ref List<Awaitable> list)
         {
-            Awaitable[] batch;
-            lock (s_ListLock)
-            {
-                batch = list.Where(a => !a.IsCompleted && (ready == null || ready(a))).ToArray();
-                list = list.Where(a => !a.IsCompleted && ready != null && !ready(a)).ToList();
-            }
+            List<Awaitable> batch;
+            lock (s_ListLock) { batch = list; list = new List<Awaitable>(); }
             foreach (var a in batch)
             {
+                if (a.IsCompleted) continue;
                 try { a.Complete(null); } catch (Exception e) { Debug.LogException(e); }
             }
         }
-
-        internal static void DelayedDestroy(Object obj, float t) => s_DelayedDestroy.Add((obj, Time.timeAsDouble + t));
 
         static void InstallContext()
         {
@@ -181,11 +173,9 @@ namespace UnityEngine
                 s_LastFrameStart = now;
                 Time.Advance(dt);
 
-                Safe(BeforeFrame);
                 Safe(UnityEngine.InputSystem.InputSystem.UpdateFrame);
                 s_Context.Drain();
                 Resume(ref s_NextFrame);
-                Resume(ref s_Timed, a => a.m_WakeTime <= Time.timeAsDouble);
                 s_Context.Drain();
 
                 var pending = s_Behaviours.ToArray();
@@ -208,9 +198,6 @@ namespace UnityEngine
 
                 Safe(() => UIRuntime.Update(Time.deltaTime));
                 s_Context.Drain();
-
-                for (int i = s_DelayedDestroy.Count - 1; i >= 0; i--)
-                    if (s_DelayedDestroy[i].Item2 <= Time.timeAsDouble) { var o = s_DelayedDestroy[i].Item1; s_DelayedDestroy.RemoveAt(i); Object.DestroyImmediate(o); }
 
                 Resume(ref s_EndOfFrame);
                 s_Context.Drain();
@@ -289,15 +276,13 @@ namespace UnityEngine
         static void ResetStatics()
         {
             s_Behaviours.Clear();
-            lock (s_ListLock) { s_NextFrame = new List<Awaitable>(); s_EndOfFrame = new List<Awaitable>(); s_Timed = new List<Awaitable>(); }
-            s_DelayedDestroy.Clear();
+            lock (s_ListLock) { s_NextFrame = new List<Awaitable>(); s_EndOfFrame = new List<Awaitable>(); }
             s_Started = s_SceneAwake = s_QuitPending = s_InFrame = false;
             s_LastFrameStart = -1;
-            BeforeFrame = null; AfterFrame = null;
+            AfterFrame = null;
             if (SynchronizationContext.Current == s_Context) SynchronizationContext.SetSynchronizationContext(s_PreviousContext);
             s_Context = new MainThreadSynchronizationContext();
             s_MainThread = null;
-            TargetFrameRate = 60;
             ResetConsole();
         }
     }

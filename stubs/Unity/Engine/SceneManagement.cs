@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
     {
         internal string name;
         internal int handle;
-        internal bool loaded;
     }
 
     public partial struct Scene : IEquatable<Scene>
@@ -17,10 +16,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
         public string name => m_Data?.name;
         public int handle => m_Data?.handle ?? 0;
-        public bool isLoaded => m_Data != null && m_Data.loaded;
         public bool IsValid() => m_Data != null;
-        public int rootCount => GetRootGameObjects().Length;
-        public string path => m_Data?.name;
         public GameObject[] GetRootGameObjects()
         {
             var list = new List<GameObject>();
@@ -38,7 +34,7 @@ namespace UnityEngine.SceneManagement
 
     public static partial class SceneManager
     {
-        internal static SceneData s_Main, s_Active;
+        internal static SceneData s_Main;
         static readonly List<SceneData> s_Scenes = new List<SceneData>();
         static int s_NextHandle;
 
@@ -46,7 +42,7 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (s_Main == null) { s_Main = NewScene("Main"); s_Main.loaded = true; }
+                if (s_Main == null) s_Main = NewScene("Main");
                 return s_Main;
             }
         }
@@ -56,21 +52,6 @@ namespace UnityEngine.SceneManagement
             var d = new SceneData { name = name, handle = ++s_NextHandle };
             s_Scenes.Add(d);
             return d;
-        }
-
-        public static int sceneCount => s_Scenes.Count;
-        public static Scene GetSceneAt(int index) => new Scene(s_Scenes[index]);
-        public static Scene GetActiveScene() => new Scene(s_Active ?? MainScene);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null) return false;
-            s_Active = scene.m_Data;
-            return true;
-        }
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (var s in s_Scenes) if (s.name == name) return new Scene(s);
-            return default;
         }
 
         public static Scene CreateScene(string sceneName)
@@ -96,7 +77,7 @@ namespace UnityEngine.SceneManagement
         internal static void ResetStatics()
         {
             s_Scenes.Clear();
-            s_Main = s_Active = null;
+            s_Main = null;
         }
     }
 }

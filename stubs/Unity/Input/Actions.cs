@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.InputSystem actions: assets, maps, actions and bindings read from the engine's JSON form.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -12,15 +11,9 @@ namespace UnityEngine.InputSystem
 
     public partial struct InputBinding
     {
-        public string name { get; set; }
         public string path { get; set; }
         public string action { get; set; }
-        public string groups { get; set; }
-        public string interactions { get; set; }
-        public string processors { get; set; }
         public bool isComposite { get; set; }
-        public bool isPartOfComposite { get; set; }
-        public InputBinding(string path, string action = null) : this() { this.path = path; this.action = action; }
         public override string ToString() => path;
     }
 
@@ -33,25 +26,15 @@ namespace UnityEngine.InputSystem
         internal int m_PressedFrame = -1, m_ReleasedFrame = -1, m_PerformedFrame = -1;
         public string name { get; }
         public InputActionType type { get; }
-        public string expectedControlType { get; set; }
-        public Guid id { get; } = Guid.NewGuid();
         public InputActionMap actionMap { get; internal set; }
         public bool enabled => m_Enabled;
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public InputControl activeControl { get; private set; }
-        public IReadOnlyList<InputBinding> bindings => m_Bindings;
-        public IReadOnlyList<InputControl> controls => Bound().ToList();
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null)
-        {
-            this.name = name; this.type = type; this.expectedControlType = expectedControlType;
-            if (binding != null) m_Bindings.Add(new InputBinding(binding, name) { interactions = interactions, processors = processors });
-        }
-
-        public void AddBinding(string path) => m_Bindings.Add(new InputBinding(path, name));
+        internal InputAction(string name, InputActionType type) { this.name = name; this.type = type; }
         public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name;
 
         public void Enable()
@@ -78,7 +61,7 @@ namespace UnityEngine.InputSystem
 
         IEnumerable<InputControl> Bound()
         {
-            var filter = actionMap?.devices ?? actionMap?.asset?.devices;
+            var filter = actionMap?.devices;
             foreach (var b in m_Bindings)
             {
                 if (b.isComposite || string.IsNullOrEmpty(b.path)) continue;
@@ -146,14 +129,9 @@ namespace UnityEngine.InputSystem
             if (m_Value is TValue t) return t;
             throw new InvalidOperationException($"Cannot read value of type '{typeof(TValue).Name}' from action '{this}' (its control '{activeControl}' has value type '{m_Value.GetType().Name}').");
         }
-        public object ReadValueAsObject() => m_Value;
-        public float GetControlMagnitude() => m_Enabled ? m_Magnitude : 0f;
         public bool IsPressed() => m_Enabled && m_Pressed;
-        public bool IsInProgress() => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
         public bool WasPressedThisFrame() => m_Enabled && m_PressedFrame == Time.frameCount;
         public bool WasReleasedThisFrame() => m_Enabled && m_ReleasedFrame == Time.frameCount;
-        public bool WasPerformedThisFrame() => m_Enabled && m_PerformedFrame == Time.frameCount;
-        public bool triggered => WasPerformedThisFrame();
 
         public readonly partial struct CallbackContext
         {
@@ -166,31 +144,26 @@ namespace UnityEngine.InputSystem
             public bool started => m_Phase == InputActionPhase.Started;
             public bool performed => m_Phase == InputActionPhase.Performed;
             public bool canceled => m_Phase == InputActionPhase.Canceled;
-            public double time => Time.realtimeSinceStartupAsDouble;
             public TValue ReadValue<TValue>() where TValue : struct => m_Action == null ? default : m_Action.ReadValue<TValue>();
-            public object ReadValueAsObject() => m_Action?.ReadValueAsObject();
-            public bool ReadValueAsButton() => m_Action != null && m_Action.m_Magnitude >= InputSystem.PressPoint;
             public override string ToString() => $"{{ action={m_Action} phase={m_Phase} }}";
         }
     }
 
-    public partial class InputActionMap : IEnumerable<InputAction>
+    public partial class InputActionMap
     {
         internal readonly List<InputAction> m_Actions = new List<InputAction>();
         public string name { get; }
-        public Guid id { get; } = Guid.NewGuid();
         public InputActionAsset asset { get; internal set; }
         public IReadOnlyList<InputAction> actions => m_Actions;
-        public IReadOnlyList<InputBinding> bindings => m_Actions.SelectMany(a => a.m_Bindings).ToList();
         public IReadOnlyList<InputDevice> devices { get; set; }
         public bool enabled => m_Actions.Any(a => a.enabled);
 
-        public InputActionMap(string name = null) { this.name = name; }
+        internal InputActionMap(string name) { this.name = name; }
 
-        public InputAction AddAction(string name, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string groups = null, string expectedControlType = null)
+        internal InputAction AddAction(string name, InputActionType type)
         {
             if (FindAction(name) != null) throw new InvalidOperationException($"Action '{name}' already exists in map '{this.name}'.");
-            var a = new InputAction(name, type, binding, interactions, processors, expectedControlType) { actionMap = this };
+            var a = new InputAction(name, type) { actionMap = this };
             m_Actions.Add(a);
             return a;
         }
@@ -201,25 +174,19 @@ namespace UnityEngine.InputSystem
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {
             foreach (var a in m_Actions)
-                if (string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase) || a.id.ToString() == actionNameOrId) return a;
+                if (string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase)) return a;
             if (throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}' in map '{name}'.", nameof(actionNameOrId));
             return null;
         }
-        public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
-
-        public IEnumerator<InputAction> GetEnumerator() => m_Actions.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public override string ToString() => asset != null ? $"{asset.name}:{name}" : name;
     }
 
-    public partial class InputActionAsset : ScriptableObject, IEnumerable<InputAction>
+    public partial class InputActionAsset : ScriptableObject
     {
         internal readonly List<InputActionMap> m_Maps = new List<InputActionMap>();
         public IReadOnlyList<InputActionMap> actionMaps => m_Maps;
-        public IReadOnlyList<InputDevice> devices { get; set; }
-        public bool enabled => m_Maps.Any(m => m.enabled);
 
-        public InputActionMap AddActionMap(string name)
+        internal InputActionMap AddActionMap(string name)
         {
             if (FindActionMap(name) != null) throw new InvalidOperationException($"Action map '{name}' already exists.");
             var m = new InputActionMap(name) { asset = this };
@@ -230,7 +197,7 @@ namespace UnityEngine.InputSystem
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
         {
             foreach (var m in m_Maps)
-                if (string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase) || m.id.ToString() == nameOrId) return m;
+                if (string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase)) return m;
             if (throwIfNotFound) throw new ArgumentException($"Cannot find action map '{nameOrId}' in '{name}'.", nameof(nameOrId));
             return null;
         }
@@ -244,12 +211,8 @@ namespace UnityEngine.InputSystem
             if (found == null && throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}' in '{name}'.", nameof(actionNameOrId));
             return found;
         }
-        public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
-
         public void Enable() { foreach (var m in m_Maps) m.Enable(); }
         public void Disable() { foreach (var m in m_Maps) m.Disable(); }
-        public IEnumerator<InputAction> GetEnumerator() => m_Maps.SelectMany(m => m.m_Actions).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public static InputActionAsset FromJson(string json)
         {
@@ -273,17 +236,15 @@ namespace UnityEngine.InputSystem
                     foreach (var ja in acts.EnumerateArray())
                     {
                         var t = Enum.TryParse<InputActionType>(Str(ja, "type") ?? "Button", true, out var at) ? at : InputActionType.Button;
-                        map.AddAction(Str(ja, "name"), t, expectedControlType: Str(ja, "expectedControlType"));
+                        map.AddAction(Str(ja, "name"), t);
                     }
                 if (jm.TryGetProperty("bindings", out var binds))
                     foreach (var jb in binds.EnumerateArray())
                     {
                         var b = new InputBinding
                         {
-                            name = Str(jb, "name"), path = Str(jb, "path"), action = Str(jb, "action"), groups = Str(jb, "groups"),
-                            interactions = Str(jb, "interactions"), processors = Str(jb, "processors"),
+                            path = Str(jb, "path"), action = Str(jb, "action"),
                             isComposite = jb.TryGetProperty("isComposite", out var ic) && ic.ValueKind == JsonValueKind.True,
-                            isPartOfComposite = jb.TryGetProperty("isPartOfComposite", out var ip) && ip.ValueKind == JsonValueKind.True,
                         };
                         var action = map.FindAction(b.action ?? "");
                         if (action == null) { Debug.LogWarning($"Input binding '{b.path}' names unknown action '{b.action}' in map '{map.name}'."); continue; }

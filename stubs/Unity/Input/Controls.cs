@@ -8,17 +8,12 @@ namespace UnityEngine.InputSystem
     {
         internal readonly List<InputControl> m_Children = new List<InputControl>();
         public string name { get; internal set; }
-        public string displayName => name;
         public InputDevice device { get; internal set; }
         public InputControl parent { get; internal set; }
         public string path => parent == null ? "/" + name : parent.path + "/" + name;
-        public IReadOnlyList<InputControl> children => m_Children;
-        public abstract Type valueType { get; }
         public abstract object ReadValueAsObject();
         public virtual float EvaluateMagnitude() => 0f;
         internal virtual void Latch() { foreach (var c in m_Children) c.Latch(); }
-        internal virtual void ResetState() { foreach (var c in m_Children) c.ResetState(); }
-        public InputControl this[string childPath] => TryGetChildControl(childPath) ?? throw new KeyNotFoundException($"Control '{childPath}' not found on '{path}'.");
         public InputControl TryGetChildControl(string childPath)
         {
             InputControl cur = this;
@@ -42,10 +37,8 @@ namespace UnityEngine.InputSystem
 
     public abstract partial class InputControl<TValue> : InputControl where TValue : struct
     {
-        public override Type valueType => typeof(TValue);
         public abstract TValue ReadValue();
         public TValue value => ReadValue();
-        public abstract TValue ReadValueFromPreviousFrame();
         public override object ReadValueAsObject() => ReadValue();
     }
 
@@ -54,18 +47,14 @@ namespace UnityEngine.InputSystem
         internal float m_Pending, m_Value, m_Prev;
         internal bool m_Accumulate;
         public override float ReadValue() => m_Value;
-        public override float ReadValueFromPreviousFrame() => m_Prev;
         public override float EvaluateMagnitude() => Math.Abs(m_Value);
         internal override void Latch() { m_Prev = m_Value; m_Value = m_Pending; if (m_Accumulate) m_Pending = 0f; }
-        internal override void ResetState() { m_Pending = m_Value = m_Prev = 0f; }
     }
 
     public partial class ButtonControl : AxisControl
     {
-        public float pressPoint { get; set; } = 0.5f;
-        public bool isPressed => m_Value >= pressPoint;
-        public bool wasPressedThisFrame => m_Value >= pressPoint && m_Prev < pressPoint;
-        public bool wasReleasedThisFrame => m_Value < pressPoint && m_Prev >= pressPoint;
+        public bool isPressed => m_Value >= InputSystem.PressPoint;
+        public bool wasPressedThisFrame => m_Value >= InputSystem.PressPoint && m_Prev < InputSystem.PressPoint;
     }
 
     public partial class KeyControl : ButtonControl { }
@@ -76,7 +65,6 @@ namespace UnityEngine.InputSystem
         public AxisControl y { get; }
         public Vector2Control() { x = Add("x", new AxisControl()); y = Add("y", new AxisControl()); }
         public override Vector2 ReadValue() => new Vector2(x.m_Value, y.m_Value);
-        public override Vector2 ReadValueFromPreviousFrame() => new Vector2(x.m_Prev, y.m_Prev);
         public override float EvaluateMagnitude() { var v = ReadValue(); return (float)Math.Sqrt(v.x * v.x + v.y * v.y); }
         internal void SetPending(Vector2 v) { x.m_Pending = v.x; y.m_Pending = v.y; }
         internal void SetNow(Vector2 v) { SetPending(v); x.m_Value = v.x; y.m_Value = v.y; }
@@ -88,19 +76,12 @@ namespace UnityEngine.InputSystem
         internal void Accumulate(float dx, float dy) { x.m_Pending += dx; y.m_Pending += dy; }
     }
 
-    public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected, Enabled, Disabled, UsageChanged, ConfigurationChanged, SoftReset, HardReset }
+    public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected, Enabled, Disabled }
 
     public abstract partial class InputDevice : InputControl
     {
-        static int s_NextId;
-        public int deviceId { get; } = ++s_NextId;
         public bool added { get; internal set; }
-        public bool enabled { get; internal set; } = true;
-        public string layout => GetType().Name;
-        public override Type valueType => typeof(byte[]);
         public override object ReadValueAsObject() => null;
-        public IEnumerable<InputControl> allControls { get { var l = new List<InputControl>(); Collect(this, l); return l; } }
-        static void Collect(InputControl c, List<InputControl> l) { foreach (var ch in c.m_Children) { l.Add(ch); Collect(ch, l); } }
         internal bool MatchesLayout(string layoutName)
         {
             for (var t = GetType(); t != null && t != typeof(InputControl); t = t.BaseType)
@@ -112,17 +93,14 @@ namespace UnityEngine.InputSystem
 
     public partial class Keyboard : InputDevice
     {
-        internal static readonly string[] KeyNames =
+        static readonly string[] KeyNames =
         {
             "space", "enter", "tab", "backquote", "quote", "semicolon", "comma", "period", "slash", "backslash",
             "leftBracket", "rightBracket", "minus", "equals",
             "a", "b", "c", "d", "e", "f", "g", "h", "i", "j", "k", "l", "m", "n", "o", "p", "q", "r", "s", "t", "u", "v", "w", "x", "y", "z",
             "1", "2", "3", "4", "5", "6", "7", "8", "9", "0",
-            "leftShift", "rightShift", "leftAlt", "rightAlt", "leftCtrl", "rightCtrl", "leftMeta", "rightMeta", "contextMenu",
-            "escape", "leftArrow", "rightArrow", "upArrow", "downArrow", "backspace", "pageDown", "pageUp", "home", "end",
-            "insert", "delete", "capsLock", "numLock", "printScreen", "scrollLock", "pause",
-            "numpadEnter", "numpadDivide", "numpadMultiply", "numpadPlus", "numpadMinus", "numpadPeriod", "numpadEquals",
-            "numpad0", "numpad1", "numpad2", "numpad3", "numpad4", "numpad5", "numpad6", "numpad7", "numpad8", "numpad9",
+            "leftShift", "rightShift", "leftAlt", "rightAlt", "leftCtrl", "rightCtrl", "leftMeta", "rightMeta",
+            "escape", "leftArrow", "rightArrow", "upArrow", "downArrow", "backspace", "pageDown", "pageUp", "home", "end", "insert", "delete",
             "f1", "f2", "f3", "f4", "f5", "f6", "f7", "f8", "f9", "f10", "f11", "f12",
         };
         static Keyboard s_Current;
@@ -132,17 +110,6 @@ namespace UnityEngine.InputSystem
             name = "Keyboard";
             foreach (var k in KeyNames) Add(k, new KeyControl());
         }
-        public KeyControl GetKey(string keyName) => TryGetChildControl(keyName) as KeyControl;
-        public KeyControl wKey => GetKey("w");
-        public KeyControl aKey => GetKey("a");
-        public KeyControl sKey => GetKey("s");
-        public KeyControl dKey => GetKey("d");
-        public KeyControl spaceKey => GetKey("space");
-        public KeyControl escapeKey => GetKey("escape");
-        public KeyControl enterKey => GetKey("enter");
-        public KeyControl tabKey => GetKey("tab");
-        public KeyControl leftShiftKey => GetKey("leftShift");
-        public KeyControl leftCtrlKey => GetKey("leftCtrl");
         public override void MakeCurrent() => current = this;
     }
 
@@ -152,12 +119,10 @@ namespace UnityEngine.InputSystem
         public static Pointer current { get { InputSystem.EnsureDevices(); return s_Current; } internal set => s_Current = value; }
         public Vector2Control position { get; }
         public DeltaControl delta { get; }
-        public ButtonControl press { get; }
         public Pointer()
         {
             position = Add("position", new Vector2Control());
             delta = Add("delta", new DeltaControl());
-            press = Add("press", new ButtonControl());
         }
         public override void MakeCurrent() => current = this;
     }
@@ -166,28 +131,17 @@ namespace UnityEngine.InputSystem
     {
         static Mouse s_Current;
         public static new Mouse current { get { InputSystem.EnsureDevices(); return s_Current; } internal set => s_Current = value; }
-        public DeltaControl scroll { get; }
         public ButtonControl leftButton { get; }
         public ButtonControl rightButton { get; }
         public ButtonControl middleButton { get; }
-        public ButtonControl forwardButton { get; }
-        public ButtonControl backButton { get; }
         public Mouse()
         {
             name = "Mouse";
-            scroll = Add("scroll", new DeltaControl());
             leftButton = Add("leftButton", new ButtonControl());
             rightButton = Add("rightButton", new ButtonControl());
             middleButton = Add("middleButton", new ButtonControl());
-            forwardButton = Add("forwardButton", new ButtonControl());
-            backButton = Add("backButton", new ButtonControl());
         }
         public void WarpCursorPosition(Vector2 position) => this.position.SetNow(position);
         public override void MakeCurrent() { current = this; Pointer.current = this; }
-        internal override void Latch()
-        {
-            press.m_Pending = leftButton.m_Pending;
-            base.Latch();
-        }
     }
 }

@@ -66,17 +66,10 @@ namespace UnityEngine.InputSystem
         {
             if (s_DevicesCreated) return;
             s_DevicesCreated = true;
-            AddDevice<Keyboard>();
-            AddDevice<Mouse>();
+            AddDevice(new Keyboard());
+            AddDevice(new Mouse());
         }
 
-        public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
-        {
-            var d = new TDevice();
-            if (name != null) d.name = name;
-            AddDevice(d);
-            return d;
-        }
 
         public static void AddDevice(InputDevice device)
         {
@@ -97,8 +90,6 @@ namespace UnityEngine.InputSystem
             if (Pointer.current == device) Pointer.current = s_Devices.OfType<Pointer>().LastOrDefault();
             RaiseDeviceChange(device, InputDeviceChange.Removed);
         }
-
-        public static TDevice GetDevice<TDevice>() where TDevice : InputDevice { EnsureDevices(); return s_Devices.OfType<TDevice>().LastOrDefault(); }
 
         static void RaiseDeviceChange(InputDevice device, InputDeviceChange change)
         {
@@ -126,8 +117,6 @@ namespace UnityEngine.InputSystem
                     if (c != null) yield return c;
                 }
         }
-
-        public static void Update() => UpdateFrame();
 
         internal static void UpdateFrame()
         {
@@ -186,8 +175,6 @@ namespace UnityEngine.InputSystem
                 m.position.SetPending(new Vector2(Math.Clamp(p.x + dx, 0, Screen.width), Math.Clamp(p.y + dy, 0, Screen.height)));
             }
         }
-
-        public static IEnumerable<string> ControlNames(InputDevice device) => device.allControls.OfType<ButtonControl>().Where(c => c.parent == device).Select(c => c.name);
 
         internal static void ResetStatics()
         {

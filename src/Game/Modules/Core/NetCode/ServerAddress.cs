@@ -38,7 +38,7 @@ namespace Game.Modules.Core.NetCode
             string portText = null;
             // A bare IP, including an unbracketed IPv6 such as "::1", is taken whole with the
             // default port.
-            if (IPAddress.TryParse(input, out var address))
+            if (input[0] != '[' && IPAddress.TryParse(input, out var address))
                 hostName = address.ToString();
             else if (input[0] == '[')
             {

@@ -16,8 +16,6 @@ namespace Unity.AppUI.MVVM
 
         internal static void ResetStatics() => current = null;
 
-        public void Shutdown() => Dispose();
-
         public void Dispose()
         {
             if (isDisposed) return;

@@ -39,11 +39,6 @@ namespace Unity.AppUI.UI
             SetAction(ref _primary, actionId, "appui-dialog__primary-action", title, action, DismissType.Action);
         }
 
-        public void SetSecondaryAction(int actionId, string title, Action action = null)
-        {
-            SetAction(ref _secondary, actionId, "appui-dialog__secondary-action", title, action, DismissType.Action);
-        }
-
         public void SetCancelAction(int actionId, string title, Action action = null)
         {
             SetAction(ref _cancel, actionId, "appui-dialog__cancel-action", title, action, DismissType.Cancel);
@@ -116,8 +111,6 @@ namespace Unity.AppUI.UI
         }
 
         public static Modal Build(VisualElement referenceView, VisualElement content) => new Modal(referenceView, content);
-
-        public static Modal Build(VisualElement content) => new Modal(null, content);
 
         public void Show()
         {

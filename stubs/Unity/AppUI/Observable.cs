@@ -40,7 +40,6 @@ namespace Unity.AppUI.MVVM
 
         public bool CanExecute() => _canExecute?.Invoke() ?? true;
         public void Execute() { if (CanExecute()) _execute(); }
-        public void NotifyCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         bool System.Windows.Input.ICommand.CanExecute(object parameter) => CanExecute();
         void System.Windows.Input.ICommand.Execute(object parameter) => Execute();
     }
@@ -59,7 +58,6 @@ namespace Unity.AppUI.MVVM
 
         public bool CanExecute(T parameter) => _canExecute?.Invoke(parameter) ?? true;
         public void Execute(T parameter) { if (CanExecute(parameter)) _execute(parameter); }
-        public void NotifyCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         bool System.Windows.Input.ICommand.CanExecute(object parameter) => CanExecute(Cast(parameter));
         void System.Windows.Input.ICommand.Execute(object parameter) => Execute(Cast(parameter));
         static T Cast(object parameter) => parameter is null ? default : (T)parameter;
@@ -94,36 +92,6 @@ namespace Unity.AppUI.MVVM
         public void NotifyCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         bool System.Windows.Input.ICommand.CanExecute(object parameter) => CanExecute();
         void System.Windows.Input.ICommand.Execute(object parameter) => Execute();
-    }
-
-    public partial class AsyncRelayCommand<T> : System.Windows.Input.ICommand
-    {
-        readonly Func<T, Task> _execute;
-        readonly Predicate<T> _canExecute;
-        public event EventHandler CanExecuteChanged;
-        public Task ExecutionTask { get; private set; }
-        public bool IsRunning => ExecutionTask is { IsCompleted: false };
-
-        public AsyncRelayCommand(Func<T, Task> execute, Predicate<T> canExecute = null)
-        {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
-        }
-
-        public bool CanExecute(T parameter) => !IsRunning && (_canExecute?.Invoke(parameter) ?? true);
-        public void Execute(T parameter) { if (CanExecute(parameter)) _ = ExecuteAsync(parameter); }
-
-        public Task ExecuteAsync(T parameter)
-        {
-            var task = _execute(parameter) ?? Task.CompletedTask;
-            ExecutionTask = task;
-            CommandTasks.Observe(task, NotifyCanExecuteChanged);
-            return task;
-        }
-
-        public void NotifyCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        bool System.Windows.Input.ICommand.CanExecute(object parameter) => CanExecute(parameter is null ? default : (T)parameter);
-        void System.Windows.Input.ICommand.Execute(object parameter) => Execute(parameter is null ? default : (T)parameter);
     }
 
     static class CommandTasks

@@ -47,7 +47,6 @@ namespace Unity.AppUI.MVVM
 
     public interface IServiceCollection : IEnumerable<ServiceDescriptor>
     {
-        int Count { get; }
         void Add(ServiceDescriptor descriptor);
     }
 
@@ -66,8 +65,6 @@ namespace Unity.AppUI.MVVM
     {
         public static IServiceCollection AddSingleton<T>(this IServiceCollection services) where T : class
             => services.AddSingleton(typeof(T), typeof(T));
-        public static IServiceCollection AddSingleton<TService, TImplementation>(this IServiceCollection services) where TService : class where TImplementation : class, TService
-            => services.AddSingleton(typeof(TService), typeof(TImplementation));
         public static IServiceCollection AddSingleton<T>(this IServiceCollection services, T instance) where T : class
             => services.AddSingleton(typeof(T), (object)instance);
         public static IServiceCollection AddSingleton(this IServiceCollection services, Type serviceType)
@@ -87,17 +84,8 @@ namespace Unity.AppUI.MVVM
             services.Add(new ServiceDescriptor(serviceType, instance, match ?? throw new ArgumentNullException(nameof(match))));
             return services;
         }
-        public static IServiceCollection AddSingletonWhen(this IServiceCollection services, Type serviceType, Type implementationType, ContextMatch match)
-        {
-            services.Add(new ServiceDescriptor(serviceType, implementationType, ServiceLifetime.Singleton, match ?? throw new ArgumentNullException(nameof(match))));
-            return services;
-        }
         public static IServiceCollection AddTransient<T>(this IServiceCollection services) where T : class
             => services.AddTransient(typeof(T), typeof(T));
-        public static IServiceCollection AddTransient<TService, TImplementation>(this IServiceCollection services) where TService : class where TImplementation : class, TService
-            => services.AddTransient(typeof(TService), typeof(TImplementation));
-        public static IServiceCollection AddTransient(this IServiceCollection services, Type serviceType)
-            => services.AddTransient(serviceType, serviceType);
         public static IServiceCollection AddTransient(this IServiceCollection services, Type serviceType, Type implementationType)
         {
             services.Add(new ServiceDescriptor(serviceType, implementationType, ServiceLifetime.Transient));
@@ -116,7 +104,6 @@ namespace Unity.AppUI.MVVM
         public ServiceProvider(ServiceCollection services) => _services = services ?? throw new ArgumentNullException(nameof(services));
 
         public object GetService(Type serviceType) => Resolve(serviceType, null, out var found) && found != null ? found : null;
-        public T GetService<T>() where T : class => (T)GetService(typeof(T));
         public object GetRequiredService(Type serviceType)
         {
             if (Resolve(serviceType, null, out var found)) return found;
@@ -198,7 +185,6 @@ namespace Unity.AppUI.MVVM
 
     public static partial class ServiceProviderExtensions
     {
-        public static T GetService<T>(this System.IServiceProvider provider) where T : class => (T)provider.GetService(typeof(T));
         public static object GetRequiredService(this System.IServiceProvider provider, Type serviceType)
         {
             if (provider is ServiceProvider own) return own.GetRequiredService(serviceType);

@@ -79,7 +79,6 @@ namespace Unity.AppUI.UI
         protected virtual void OnValueSet() { }
 
         public void RegisterValueChangingCallback(EventCallback<ChangingEvent<TValue>> callback) { if (callback != null) _changing.Add(callback); }
-        public void UnregisterValueChangingCallback(EventCallback<ChangingEvent<TValue>> callback) => _changing.Remove(callback);
 
         internal abstract bool TryParse(string text, out TValue parsed);
 

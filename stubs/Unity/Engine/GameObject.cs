@@ -27,13 +27,9 @@ namespace UnityEngine
             m_Components.Add(transform);
             if (components != null) foreach (var t in components) AddComponent(t);
         }
-
-        public GameObject gameObject => this;
         public Scene scene => new Scene(m_Scene);
-        public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool IsLive => !m_Destroyed && m_Scene != null && m_Scene == SceneManager.s_Main;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -80,24 +76,11 @@ namespace UnityEngine
             foreach (var c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
             return list.ToArray();
-        }
-        public T GetComponentInChildren<T>() { var a = GetComponentsInChildren<T>(); return a.Length > 0 ? a[0] : default; }
-        public T[] GetComponentsInChildren<T>()
-        {
-            var list = new List<T>(GetComponents<T>());
-            foreach (var child in transform.m_Children) list.AddRange(child.gameObject.GetComponentsInChildren<T>());
-            return list.ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
         }
 
         internal override void DestroyNow()

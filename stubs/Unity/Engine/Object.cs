@@ -23,9 +23,6 @@ namespace UnityEngine
             return false;
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
-
-        public static void Destroy(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         internal virtual void DestroyNow() => m_Destroyed = true;
     }
 }

@@ -158,7 +158,6 @@ namespace UnityEngine
         }
 
         public static void Step() => StepCore(-1f);
-        public static void Step(float deltaTime) => StepCore(deltaTime);
 
         static void StepCore(float fixedDelta)
         {

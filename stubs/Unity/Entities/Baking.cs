@@ -18,56 +18,13 @@ namespace Unity.Entities
         internal GameObject m_GameObject;
         internal abstract void BakeInternal(Component authoring);
 
-        internal bool IsPrefab => m_Ctx.IsPrefabObject(m_GameObject);
-        internal ulong SceneHash => TypeHash.FNV1A64(m_Ctx.SceneName ?? "");
-        internal int ObjectIndex => m_Ctx.IndexOf(m_GameObject);
-        internal EntityManager EntityManager => m_Ctx.Manager;
-
         public Entity GetEntity(TransformUsageFlags flags) => m_Ctx.Primary(m_GameObject, flags);
         public Entity GetEntity(GameObject go, TransformUsageFlags flags) => go == null ? Entity.Null : m_Ctx.Primary(go, flags);
         public Entity GetEntity(Component component, TransformUsageFlags flags) => component == null ? Entity.Null : m_Ctx.Primary(component.gameObject, flags);
-        public Entity GetEntityWithoutDependency() => m_Ctx.Primary(m_GameObject, TransformUsageFlags.None);
-        public Entity CreateAdditionalEntity(TransformUsageFlags flags, bool bakingOnlyEntity = false, string entityName = "")
-        {
-            var e = m_Ctx.Manager.CreateEntity();
-            m_Ctx.Manager.SetName(e, string.IsNullOrEmpty(entityName) ? m_GameObject.name : entityName);
-            m_Ctx.Additional(m_GameObject, e, flags);
-            return e;
-        }
 
         public void AddComponent<T>(Entity e) where T : struct => m_Ctx.Manager.AddComponent<T>(e);
         public void AddComponent<T>(Entity e, in T value) where T : struct => m_Ctx.Manager.AddComponentDataAny(e, value);
-        public void AddComponent(Entity e, ComponentType type) => m_Ctx.Manager.AddComponent(e, type);
-        public void AddComponent(Entity e, ComponentTypeSet types) => m_Ctx.Manager.AddComponent(e, types);
-        public void AddComponentObject<T>(Entity e, T value) where T : class => m_Ctx.Manager.AddComponentObject(e, value);
-        public void SetComponent<T>(Entity e, in T value) where T : struct => m_Ctx.Manager.SetComponentDataAny(e, value);
         public void SetComponentEnabled<T>(Entity e, bool enabled) => m_Ctx.Manager.SetComponentEnabled<T>(e, enabled);
-        public DynamicBuffer<T> AddBuffer<T>(Entity e) where T : struct, IBufferElementData => m_Ctx.Manager.AddBuffer<T>(e);
-        public DynamicBuffer<T> SetBuffer<T>(Entity e) where T : struct, IBufferElementData { var b = m_Ctx.Manager.GetBuffer<T>(e); b.Clear(); return b; }
-        public void AppendToBuffer<T>(Entity e, T element) where T : struct, IBufferElementData => m_Ctx.Manager.GetBuffer<T>(e).Add(element);
-
-        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public T GetComponent<T>(GameObject go) => go == null ? default : go.GetComponent<T>();
-        public T GetComponent<T>(Component c) => c == null ? default : c.GetComponent<T>();
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public GameObject GetParent() => m_GameObject.transform.parent?.gameObject;
-        public GameObject[] GetChildren(bool includeChildrenRecursively = false)
-        {
-            var l = new List<GameObject>();
-            void Walk(Transform t) { foreach (Transform c in t) { l.Add(c.gameObject); if (includeChildrenRecursively) Walk(c); } }
-            Walk(m_GameObject.transform);
-            return l.ToArray();
-        }
-        public string GetName() => m_GameObject.name;
-        public string GetName(GameObject go) => go?.name;
-        public bool IsActive() => m_GameObject.activeInHierarchy;
-        public bool IsActive(GameObject go) => go != null && go.activeInHierarchy;
-        public bool IsStatic() => false;
-        public bool IsBakingForEditor() => false;
-        public void DependsOn<T>(T dependency) where T : UnityEngine.Object { }
     }
 
     public abstract partial class Baker<TAuthoringType> : IBaker where TAuthoringType : Component
@@ -122,9 +79,6 @@ namespace Unity.Entities
             foreach (Transform c in root.transform) foreach (var g in Hierarchy(c.gameObject)) yield return g;
         }
 
-        internal bool IsPrefabObject(GameObject go) => m_PrefabRootOf.ContainsKey(go);
-        internal int IndexOf(GameObject go) => m_Order.IndexOf(go);
-
         Entity Create(GameObject go, bool prefab)
         {
             var e = Manager.CreateEntity();
@@ -148,7 +102,6 @@ namespace Unity.Entities
             m_Usage[e] |= flags;
             return e;
         }
-        internal void Additional(GameObject go, Entity e, TransformUsageFlags flags) { m_Usage[e] = flags; m_Additional.Add((go, e)); Created.Add(e); }
 
         void BakePrefab(GameObject root)
         {

@@ -30,8 +30,6 @@ namespace Unity.Entities
 
         public EntityCommandBuffer(Allocator allocator) : this(allocator, PlaybackPolicy.SinglePlayback) { }
         public EntityCommandBuffer(Allocator allocator, PlaybackPolicy policy) { m_Data = new Data { Policy = policy }; }
-        public bool IsCreated => m_Data != null;
-        public bool IsEmpty => m_Data == null || m_Data.Commands.Count == 0;
         Data D => m_Data ?? throw new InvalidOperationException("The EntityCommandBuffer has not been created.");
         void Add(Action<PlaybackState> a) { if (D.Played && D.Policy == PlaybackPolicy.SinglePlayback) throw new InvalidOperationException("The EntityCommandBuffer has already been played back."); D.Commands.Add(a); }
         Entity NewDeferred(Func<EntityManager, Entity> make)
@@ -42,55 +40,15 @@ namespace Unity.Entities
             return e;
         }
         static T Fix<T>(T value, PlaybackState pb) => TypeManager.GetTypeIndex<T>().Info.HasEntityFields ? (T)TypeManager.RemapEntities(value, pb.Remap) : value;
-
-        public Entity CreateEntity() => NewDeferred(m => m.CreateEntity());
-        public Entity CreateEntity(EntityArchetype archetype) => NewDeferred(m => m.CreateEntity(archetype));
         public Entity Instantiate(Entity prefab) { var d = m_Data; return NewDeferred(m => m.Instantiate(PlaybackRemap(d, prefab))); }
         static Entity PlaybackRemap(Data d, Entity e) => s_Current != null ? s_Current.Remap(e) : e;
         [ThreadStatic] static PlaybackState s_Current;
 
         public void DestroyEntity(Entity e) => Add(pb => pb.M.DestroyEntity(pb.Remap(e)));
-        public void DestroyEntity(NativeArray<Entity> entities) { for (int i = 0; i < entities.Length; i++) DestroyEntity(entities[i]); }
         public void AddComponent<T>(Entity e) where T : struct => Add(pb => pb.M.AddComponent<T>(pb.Remap(e)));
         public void AddComponent<T>(Entity e, T value) where T : struct => Add(pb => pb.M.AddComponentDataAny(pb.Remap(e), Fix(value, pb)));
-        public void AddComponent(Entity e, ComponentType type) => Add(pb => pb.M.AddComponent(pb.Remap(e), type));
-        public void AddComponent(Entity e, ComponentTypeSet types) => Add(pb => pb.M.AddComponent(pb.Remap(e), types));
-        public void AddComponent<T>(EntityQuery query) where T : struct => Add(pb => pb.M.AddComponent<T>(query));
         public void SetComponent<T>(Entity e, T value) where T : struct => Add(pb => pb.M.SetComponentDataAny(pb.Remap(e), Fix(value, pb)));
         public void RemoveComponent<T>(Entity e) => Add(pb => pb.M.RemoveComponent<T>(pb.Remap(e)));
-        public void RemoveComponent(Entity e, ComponentType type) => Add(pb => pb.M.RemoveComponent(pb.Remap(e), type));
-        public void RemoveComponent<T>(EntityQuery query) => Add(pb => pb.M.RemoveComponent<T>(query));
-        public void SetComponentEnabled<T>(Entity e, bool value) => Add(pb => pb.M.SetComponentEnabled<T>(pb.Remap(e), value));
-        public void SetComponentEnabled(Entity e, ComponentType type, bool value) => Add(pb => pb.M.SetComponentEnabled(pb.Remap(e), type, value));
-        public void SetName(Entity e, FixedString64Bytes name) { var n = name.ToString(); Add(pb => pb.M.SetName(pb.Remap(e), n)); }
-        public void SetName(Entity e, string name) => Add(pb => pb.M.SetName(pb.Remap(e), name));
-
-        BufferHeader* TempHeader()
-        {
-            var h = (BufferHeader*)NativeMemory.AllocZeroed((nuint)sizeof(BufferHeader));
-            D.Headers.Add((IntPtr)h);
-            return h;
-        }
-        static void CopyBuffer<T>(PlaybackState pb, Entity e, BufferHeader* src, bool add) where T : struct, IBufferElementData
-        {
-            var target = pb.Remap(e);
-            var buf = add || !pb.M.HasComponent<T>(target) ? pb.M.AddBuffer<T>(target) : pb.M.GetBuffer<T>(target);
-            var from = new DynamicBuffer<T>(src);
-            buf.Clear();
-            for (int i = 0; i < from.Length; i++) buf.Add(Fix(from[i], pb));
-        }
-        public DynamicBuffer<T> AddBuffer<T>(Entity e) where T : struct, IBufferElementData
-        {
-            var h = TempHeader();
-            Add(pb => CopyBuffer<T>(pb, e, h, true));
-            return new DynamicBuffer<T>(h);
-        }
-        public DynamicBuffer<T> SetBuffer<T>(Entity e) where T : struct, IBufferElementData
-        {
-            var h = TempHeader();
-            Add(pb => CopyBuffer<T>(pb, e, h, false));
-            return new DynamicBuffer<T>(h);
-        }
         public void AppendToBuffer<T>(Entity e, T element) where T : struct, IBufferElementData
             => Add(pb => { var t = pb.Remap(e); (pb.M.HasComponent<T>(t) ? pb.M.GetBuffer<T>(t) : throw new InvalidOperationException($"{t} has no buffer {typeof(T).Name} to append to.")).Add(Fix(element, pb)); });
 
@@ -114,23 +72,6 @@ namespace Unity.Entities
             m_Data.Commands.Clear();
             m_Data = null;
         }
-
-        public ParallelWriter AsParallelWriter() => new ParallelWriter { m_Buffer = this };
-
-        public struct ParallelWriter
-        {
-            internal EntityCommandBuffer m_Buffer;
-            public Entity CreateEntity(int sortKey) => m_Buffer.CreateEntity();
-            public Entity Instantiate(int sortKey, Entity prefab) => m_Buffer.Instantiate(prefab);
-            public void DestroyEntity(int sortKey, Entity e) => m_Buffer.DestroyEntity(e);
-            public void AddComponent<T>(int sortKey, Entity e) where T : struct => m_Buffer.AddComponent<T>(e);
-            public void AddComponent<T>(int sortKey, Entity e, T value) where T : struct => m_Buffer.AddComponent(e, value);
-            public void SetComponent<T>(int sortKey, Entity e, T value) where T : struct => m_Buffer.SetComponent(e, value);
-            public void RemoveComponent<T>(int sortKey, Entity e) => m_Buffer.RemoveComponent<T>(e);
-            public void SetComponentEnabled<T>(int sortKey, Entity e, bool value) => m_Buffer.SetComponentEnabled<T>(e, value);
-            public DynamicBuffer<T> AddBuffer<T>(int sortKey, Entity e) where T : struct, IBufferElementData => m_Buffer.AddBuffer<T>(e);
-            public void AppendToBuffer<T>(int sortKey, Entity e, T element) where T : struct, IBufferElementData => m_Buffer.AppendToBuffer(e, element);
-        }
     }
 
     public interface IECBSingleton { }
@@ -144,7 +85,6 @@ namespace Unity.Entities
             m_Pending.Add(b);
             return b;
         }
-        public void AddJobHandleForProducer(JobHandle producerJob) { }
         protected override void OnUpdate() => FlushPendingBuffers();
         internal void FlushPendingBuffers()
         {
@@ -173,21 +113,21 @@ namespace Unity.Entities
     [WorldSystemFilter(WorldSystemFilterFlags.All)]
     public partial class BeginInitializationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => m_System.CreateCommandBuffer(); }
+        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; }
         protected override void OnCreate() => CreateSingletonEntity(new Singleton { m_System = this });
     }
     [UpdateInGroup(typeof(InitializationSystemGroup), OrderLast = true)]
     [WorldSystemFilter(WorldSystemFilterFlags.All)]
     public partial class EndInitializationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => m_System.CreateCommandBuffer(); }
+        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; }
         protected override void OnCreate() => CreateSingletonEntity(new Singleton { m_System = this });
     }
     [UpdateInGroup(typeof(SimulationSystemGroup), OrderFirst = true)]
     [WorldSystemFilter(WorldSystemFilterFlags.All)]
     public partial class BeginSimulationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => m_System.CreateCommandBuffer(); }
+        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; }
         protected override void OnCreate() => CreateSingletonEntity(new Singleton { m_System = this });
     }
     [UpdateInGroup(typeof(SimulationSystemGroup), OrderLast = true)]
@@ -201,7 +141,7 @@ namespace Unity.Entities
     [WorldSystemFilter(WorldSystemFilterFlags.All)]
     public partial class BeginPresentationEntityCommandBufferSystem : EntityCommandBufferSystem
     {
-        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; public EntityCommandBuffer CreateCommandBuffer(WorldUnmanaged world) => m_System.CreateCommandBuffer(); }
+        public struct Singleton : IComponentData, IECBSingleton { internal EntityCommandBufferSystem m_System; }
         protected override void OnCreate() => CreateSingletonEntity(new Singleton { m_System = this });
     }
 }

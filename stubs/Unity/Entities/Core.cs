@@ -27,7 +27,6 @@ namespace Unity.Entities
     public interface IBufferElementData { }
     public interface IEnableableComponent { }
     public interface ISharedComponentData { }
-    public interface ICleanupComponentData : IComponentData { }
     public interface ICustomBootstrap { bool Initialize(string defaultWorldName); }
 
     public struct Prefab : IComponentData { }
@@ -38,7 +37,6 @@ namespace Unity.Entities
     {
         public Entity Value;
         public static implicit operator LinkedEntityGroup(Entity e) => new LinkedEntityGroup { Value = e };
-        public static implicit operator Entity(LinkedEntityGroup e) => e.Value;
     }
 
     [Flags]
@@ -84,18 +82,8 @@ namespace Unity.Entities
     public sealed class DisableAutoCreationAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
     public sealed class RequireMatchingQueriesForUpdateAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
-    public sealed class AlwaysSynchronizeSystemAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Struct)]
     public sealed class InternalBufferCapacityAttribute : Attribute { public InternalBufferCapacityAttribute(int capacity) { Capacity = capacity; } public int Capacity { get; } }
-    [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)]
-    public sealed class BakingTypeAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class)]
-    public sealed class TemporaryBakingTypeAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct)]
-    public sealed class ChunkSerializableAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)]
-    public sealed class WriteGroupAttribute : Attribute { public WriteGroupAttribute(Type t) { TargetType = t; } public Type TargetType { get; } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class BakeDerivedTypesAttribute : Attribute { }
 
@@ -103,14 +91,10 @@ namespace Unity.Entities
     {
         public readonly int Value;
         internal TypeIndex(int value) { Value = value; }
-        public int Index => Value;
         public static readonly TypeIndex Null;
         internal TypeManager.Info Info => TypeManager.s_Infos[Value];
-        public bool IsBuffer => Value != 0 && Info.IsBuffer;
         public bool IsZeroSized => Value != 0 && Info.IsZeroSized;
         public bool IsEnableable => Value != 0 && Info.IsEnableable;
-        public bool IsComponentType => Value != 0 && !Info.IsBuffer;
-        public bool IsManagedType => Value != 0 && Info.IsManaged;
         public bool Equals(TypeIndex o) => Value == o.Value;
         public override bool Equals(object o) => o is TypeIndex t && t.Value == Value;
         public override int GetHashCode() => Value;
@@ -128,22 +112,15 @@ namespace Unity.Entities
         public ComponentType(Type type, AccessMode accessMode = AccessMode.ReadWrite) { TypeIndex = TypeManager.GetTypeIndex(type); AccessModeType = accessMode; }
         public static ComponentType ReadWrite<T>() => new ComponentType { TypeIndex = TypeManager.GetTypeIndex<T>() };
         public static ComponentType ReadOnly<T>() => new ComponentType { TypeIndex = TypeManager.GetTypeIndex<T>(), AccessModeType = AccessMode.ReadOnly };
-        public static ComponentType Exclude<T>() => new ComponentType { TypeIndex = TypeManager.GetTypeIndex<T>(), AccessModeType = AccessMode.Exclude };
         public static ComponentType ReadWrite(Type t) => new ComponentType(t);
         public static ComponentType ReadOnly(Type t) => new ComponentType(t, AccessMode.ReadOnly);
-        public static ComponentType Exclude(Type t) => new ComponentType(t, AccessMode.Exclude);
         public static ComponentType FromTypeIndex(TypeIndex t) => new ComponentType { TypeIndex = t };
-        public static ComponentType ReadOnly(TypeIndex t) => new ComponentType { TypeIndex = t, AccessModeType = AccessMode.ReadOnly };
         public static implicit operator ComponentType(Type t) => new ComponentType(t);
         public bool IsZeroSized => TypeIndex.IsZeroSized;
-        public bool IsBuffer => TypeIndex.IsBuffer;
-        public bool IsEnableable => TypeIndex.IsEnableable;
         public Type GetManagedType() => TypeManager.GetType(TypeIndex);
         public bool Equals(ComponentType o) => TypeIndex == o.TypeIndex && AccessModeType == o.AccessModeType;
         public override bool Equals(object o) => o is ComponentType c && Equals(c);
         public override int GetHashCode() => TypeIndex.Value * 5 + (int)AccessModeType;
-        public static bool operator ==(ComponentType a, ComponentType b) => a.Equals(b);
-        public static bool operator !=(ComponentType a, ComponentType b) => !a.Equals(b);
         public override string ToString() => TypeIndex.ToString() + (AccessModeType == AccessMode.ReadWrite ? "" : $" [{AccessModeType}]");
     }
 
@@ -154,12 +131,6 @@ namespace Unity.Entities
             ulong h = 14695981039346656037UL;
             foreach (var b in Encoding.UTF8.GetBytes(text ?? "")) { h ^= b; h *= 1099511628211UL; }
             return h;
-        }
-        public static ulong FNV1A64(int value) => CombineFNV1A64(14695981039346656037UL, (ulong)(uint)value);
-        public static ulong CombineFNV1A64(ulong hash, ulong value)
-        {
-            for (int i = 0; i < 8; i++) { hash ^= (value >> (i * 8)) & 0xFF; hash *= 1099511628211UL; }
-            return hash;
         }
         public static ulong CalculateStableTypeHash(Type type) => FNV1A64(type.FullName);
     }
@@ -179,23 +150,6 @@ namespace Unity.Entities
             public Func<IntPtr, object> Box;
             public Action<object, IntPtr> Write;
             public Func<object, object> Clone;
-        }
-
-        public struct TypeInfo
-        {
-            internal Info m_Info;
-            public TypeIndex TypeIndex => new TypeIndex(m_Info.Index);
-            public Type Type => m_Info.Type;
-            public int TypeSize => m_Info.Size;
-            public int SizeInChunk => m_Info.IsBuffer ? sizeof(BufferHeader) : m_Info.Size;
-            public int ElementSize => m_Info.ElementSize;
-            public int BufferCapacity => m_Info.BufferCapacity;
-            public bool IsZeroSized => m_Info.IsZeroSized;
-            public bool IsBuffer => m_Info.IsBuffer;
-            public bool IsEnableable => m_Info.IsEnableable;
-            public ulong StableTypeHash => m_Info.StableHash;
-            public TypeCategory Category => m_Info.Category;
-            public string DebugTypeName => m_Info.Type.FullName;
         }
 
         internal static readonly List<Info> s_Infos = new List<Info> { null };
@@ -218,23 +172,6 @@ namespace Unity.Entities
             }
         }
         public static Type GetType(TypeIndex t) => t.Value == 0 ? null : s_Infos[t.Value].Type;
-        public static TypeInfo GetTypeInfo(TypeIndex t) => new TypeInfo { m_Info = s_Infos[t.Value] };
-        public static TypeInfo GetTypeInfo<T>() => GetTypeInfo(GetTypeIndex<T>());
-        public static int GetTypeCount() => s_Infos.Count;
-        public static ulong GetStableTypeHash(TypeIndex t) => s_Infos[t.Value].StableHash;
-        public static TypeIndex GetTypeIndexFromStableTypeHash(ulong hash)
-        {
-            lock (s_Lock)
-            {
-                if (s_ByHash.TryGetValue(hash, out var i)) return new TypeIndex(i);
-                foreach (var kv in RegistryHashes()) if (kv.Value == hash) return GetTypeIndex(kv.Key);
-                foreach (var asm in DefaultWorldInitialization.RelevantAssemblies())
-                    foreach (var t in SafeTypes(asm))
-                        if (t.IsValueType && !t.IsGenericTypeDefinition && (typeof(IComponentData).IsAssignableFrom(t) || typeof(IBufferElementData).IsAssignableFrom(t)) && StableHashOf(t) == hash)
-                            return GetTypeIndex(t);
-                return TypeIndex.Null;
-            }
-        }
 
         internal static Type[] SafeTypes(Assembly a)
         {

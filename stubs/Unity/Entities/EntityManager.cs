@@ -55,23 +55,6 @@ namespace Unity.Entities
         public ComponentType[] ComponentTypes;
     }
 
-    public struct EntityArchetype : IEquatable<EntityArchetype>
-    {
-        internal Archetype m_Arch;
-        public bool Valid => m_Arch != null;
-        public NativeArray<ComponentType> GetComponentTypes(Allocator allocator = Allocator.Temp)
-        {
-            var a = new NativeArray<ComponentType>(m_Arch.ComponentTypes.Length, allocator);
-            for (int i = 0; i < a.Length; i++) a[i] = m_Arch.ComponentTypes[i];
-            return a;
-        }
-        public bool Equals(EntityArchetype o) => m_Arch == o.m_Arch;
-        public override bool Equals(object o) => o is EntityArchetype a && Equals(a);
-        public override int GetHashCode() => m_Arch?.GetHashCode() ?? 0;
-        public static bool operator ==(EntityArchetype a, EntityArchetype b) => a.m_Arch == b.m_Arch;
-        public static bool operator !=(EntityArchetype a, EntityArchetype b) => a.m_Arch != b.m_Arch;
-    }
-
     public sealed unsafe partial class EntityManager
     {
         internal readonly World m_World;
@@ -83,11 +66,6 @@ namespace Unity.Entities
         internal bool m_Disposed;
 
         internal EntityManager(World world) { m_World = world; }
-
-        public World World => m_World;
-        public WorldUnmanaged WorldUnmanaged => m_World.Unmanaged;
-        public bool IsCreated => !m_Disposed;
-        public EntityQuery UniversalQuery => CreateEntityQuery(new EntityQueryDesc { Options = EntityQueryOptions.IncludePrefab | EntityQueryOptions.IncludeDisabledEntities });
         internal uint WriteVersion => m_World.WriteVersion;
 
         internal EntityRecord Rec(Entity e)
@@ -124,15 +102,6 @@ namespace Unity.Entities
             if (types != null) foreach (var t in types) AddRaw(r, t.TypeIndex.Value);
             return e;
         }
-        public Entity CreateEntity(EntityArchetype archetype) => CreateEntity(archetype.m_Arch?.ComponentTypes ?? Array.Empty<ComponentType>());
-        public void CreateEntity(EntityArchetype archetype, NativeArray<Entity> entities) { for (int i = 0; i < entities.Length; i++) entities[i] = CreateEntity(archetype); }
-        public EntityArchetype CreateArchetype(params ComponentType[] types)
-        {
-            var list = new List<int> { TypeManager.GetTypeIndex<Simulate>().Value };
-            foreach (var t in types) if (!list.Contains(t.TypeIndex.Value)) list.Add(t.TypeIndex.Value);
-            list.Sort();
-            return new EntityArchetype { m_Arch = Intern(list.ToArray()) };
-        }
 
         Archetype Intern(int[] sorted)
         {
@@ -151,7 +120,6 @@ namespace Unity.Entities
             for (int i = 0; i < r.Comps.Length; i++) if (r.Comps[i] != null) l.Add(i);
             return r.Arch = Intern(l.ToArray());
         }
-        public EntityArchetype GetChunkArchetype(Entity e) => new EntityArchetype { m_Arch = GetArchetype(RecOrThrow(e)) };
 
         internal Slot AddRaw(EntityRecord r, int t)
         {
@@ -249,8 +217,6 @@ namespace Unity.Entities
             m_Free.Push(r.Index);
             m_StructuralVersion++;
         }
-        public void DestroyEntity(NativeArray<Entity> entities) { for (int i = 0; i < entities.Length; i++) DestroyEntity(entities[i]); }
-        public void DestroyEntity(EntityQuery query) { foreach (var e in query.Gather(false)) DestroyEntity(e); }
 
         public Entity Instantiate(Entity prefab)
         {
@@ -265,7 +231,6 @@ namespace Unity.Entities
             foreach (var c in map.Values) RemapEntityFields(m_Entities[c.Index], remap);
             return map[prefab];
         }
-        public void Instantiate(Entity prefab, NativeArray<Entity> outputEntities) { for (int i = 0; i < outputEntities.Length; i++) outputEntities[i] = Instantiate(prefab); }
 
         Entity CloneEntity(EntityRecord src, object _)
         {
@@ -319,11 +284,6 @@ namespace Unity.Entities
         }
 
         public void AddComponent<T>(Entity e) => AddRaw(RecOrThrow(e), TypeManager.GetTypeIndex<T>().Value);
-        public void AddComponent(Entity e, ComponentType type) => AddRaw(RecOrThrow(e), type.TypeIndex.Value);
-        public void AddComponent(Entity e, ComponentTypeSet types) { foreach (var t in types.Types) AddComponent(e, t); }
-        public void AddComponent<T>(EntityQuery query) { foreach (var e in query.Gather(false)) AddComponent<T>(e); }
-        public void AddComponent(EntityQuery query, ComponentType type) { foreach (var e in query.Gather(false)) AddComponent(e, type); }
-        public void AddComponent<T>(NativeArray<Entity> entities) { for (int i = 0; i < entities.Length; i++) AddComponent<T>(entities[i]); }
         public void AddComponentData<T>(Entity e, T value) where T : struct, IComponentData
         {
             var r = RecOrThrow(e);
@@ -340,9 +300,6 @@ namespace Unity.Entities
             if (!TypeManager.s_Infos[t].IsZeroSized) RefOf<T>(s) = value;
         }
         public bool RemoveComponent<T>(Entity e) { var r = Rec(e); if (r == null) return false; int t = TypeManager.GetTypeIndex<T>().Value; bool had = r.Get(t) != null; RemoveRaw(r, t); return had; }
-        public bool RemoveComponent(Entity e, ComponentType type) { var r = Rec(e); if (r == null) return false; bool had = r.Get(type.TypeIndex.Value) != null; RemoveRaw(r, type.TypeIndex.Value); return had; }
-        public void RemoveComponent<T>(EntityQuery query) { foreach (var e in query.Gather(false)) RemoveComponent<T>(e); }
-        public void RemoveComponent(EntityQuery query, ComponentType type) { foreach (var e in query.Gather(false)) RemoveComponent(e, type); }
         public bool HasComponent<T>(Entity e) => Rec(e)?.Get(TypeManager.GetTypeIndex<T>().Value) != null;
         public bool HasComponent(Entity e, ComponentType type) => Rec(e)?.Get(type.TypeIndex.Value) != null;
         public bool HasBuffer<T>(Entity e) where T : struct, IBufferElementData => HasComponent<T>(e);
@@ -366,7 +323,6 @@ namespace Unity.Entities
         }
         internal T GetComponentDataAny<T>(Entity e) where T : struct { var s = SlotOrThrow<T>(e); return TypeManager.GetTypeIndex<T>().IsZeroSized ? default : RefOf<T>(s); }
         internal void SetComponentDataAny<T>(Entity e, T value) where T : struct { var s = SlotOrThrow<T>(e); s.Version = WriteVersion; if (!TypeManager.GetTypeIndex<T>().IsZeroSized) RefOf<T>(s) = value; }
-        public RefRW<T> GetComponentDataRW<T>(Entity e) where T : struct, IComponentData { var s = SlotOrThrow<T>(e); s.Version = WriteVersion; return new RefRW<T>(s); }
 
         public bool IsComponentEnabled<T>(Entity e) => Rec(e)?.Get(TypeManager.GetTypeIndex<T>().Value)?.Enabled ?? false;
         public bool IsComponentEnabled(Entity e, ComponentType type) => Rec(e)?.Get(type.TypeIndex.Value)?.Enabled ?? false;
@@ -390,86 +346,10 @@ namespace Unity.Entities
             if (!isReadOnly) s.Version = WriteVersion;
             return new DynamicBuffer<T>((BufferHeader*)s.Ptr);
         }
-
-        public T GetComponentObject<T>(Entity e) => (T)SlotOrThrow<T>(e).Box;
-        public void AddComponentObject(Entity e, object o) { var t = TypeManager.GetTypeIndex(o.GetType()).Value; AddRaw(RecOrThrow(e), t).Box = o; }
         public void SetName(Entity e, string name) { var r = Rec(e); if (r != null) r.Name = name; }
-        public string GetName(Entity e) => Rec(e)?.Name ?? "";
-        public void GetName(Entity e, out FixedString64Bytes name) { name = GetName(e); }
-
-        public NativeArray<ComponentType> GetComponentTypes(Entity e, Allocator allocator = Allocator.Temp)
-        {
-            var types = GetArchetype(RecOrThrow(e)).ComponentTypes;
-            var a = new NativeArray<ComponentType>(types.Length, allocator);
-            for (int i = 0; i < types.Length; i++) a[i] = types[i];
-            return a;
-        }
-        public NativeArray<Entity> GetAllEntities(Allocator allocator = Allocator.Temp)
-        {
-            var l = new List<Entity>();
-            foreach (var r in m_Entities) if (r.Alive) l.Add(r.Entity);
-            var a = new NativeArray<Entity>(l.Count, allocator);
-            for (int i = 0; i < l.Count; i++) a[i] = l[i];
-            return a;
-        }
-
-        public Entity CreateSingleton<T>(T value = default, string name = null) where T : struct, IComponentData
-        {
-            var e = CreateEntity();
-            AddComponentData(e, value);
-            if (name != null) SetName(e, name);
-            return e;
-        }
-        public Entity CreateSingleton<T>(string name) where T : struct, IComponentData => CreateSingleton<T>(default, name);
-        public Entity CreateSingletonBuffer<T>(string name = null) where T : struct, IBufferElementData
-        {
-            var e = CreateEntity();
-            AddBuffer<T>(e);
-            if (name != null) SetName(e, name);
-            return e;
-        }
 
         public EntityQuery CreateEntityQuery(params ComponentType[] types) => new EntityQuery(this, EntityQueryDesc.FromTypes(types), null);
         public EntityQuery CreateEntityQuery(params EntityQueryDesc[] desc) => new EntityQuery(this, desc[0].Normalize(), null);
-        public EntityQuery CreateEntityQuery(EntityQueryBuilder builder) => builder.Build(this);
-        public void CompleteAllTrackedJobs() { }
-        public void CompleteDependencyBeforeRO<T>() { }
-        public void CompleteDependencyBeforeRW<T>() { }
-
-        public ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => new ComponentLookup<T>(this, isReadOnly);
-        public BufferLookup<T> GetBufferLookup<T>(bool isReadOnly = false) where T : struct, IBufferElementData => new BufferLookup<T>(this, isReadOnly);
-        public ComponentTypeHandle<T> GetComponentTypeHandle<T>(bool isReadOnly) where T : struct, IComponentData => new ComponentTypeHandle<T>(isReadOnly);
-        public BufferTypeHandle<T> GetBufferTypeHandle<T>(bool isReadOnly) where T : struct, IBufferElementData => new BufferTypeHandle<T>(isReadOnly);
-        public EntityTypeHandle GetEntityTypeHandle() => default;
-
-        // Raw access for other parts of the stand-in (netcode, console).
-        internal void* GetComponentPtr(Entity e, TypeIndex t, bool write = true)
-        {
-            var s = Rec(e)?.Get(t.Value);
-            if (s == null) return null;
-            if (write) s.Version = WriteVersion;
-            return s.Ptr;
-        }
-        internal object GetComponentBoxed(Entity e, TypeIndex t) { var s = Rec(e)?.Get(t.Value); return s == null ? null : ReadBoxed(t.Value, s); }
-        internal void SetComponentBoxed(Entity e, TypeIndex t, object value) { var s = RecOrThrow(e).Get(t.Value) ?? throw new ArgumentException($"{e} lacks {t}"); s.Version = WriteVersion; WriteBoxed(t.Value, s, value); }
-        internal void SetComponentRaw(Entity e, TypeIndex t, void* data, int size)
-        {
-            var s = RecOrThrow(e).Get(t.Value) ?? throw new ArgumentException($"{e} lacks {t}");
-            s.Version = WriteVersion;
-            if (s.Ptr != null && size > 0) Buffer.MemoryCopy(data, s.Ptr, size, size);
-        }
-        internal bool IsEnabledRaw(Entity e, TypeIndex t) => Rec(e)?.Get(t.Value)?.Enabled ?? false;
-        internal void SetEnabledRaw(Entity e, TypeIndex t, bool value) { var s = Rec(e)?.Get(t.Value); if (s != null) s.Enabled = value; }
-        internal BufferHeader* GetBufferHeader(Entity e, TypeIndex t, bool write = true)
-        {
-            var s = Rec(e)?.Get(t.Value);
-            if (s == null || !t.IsBuffer) return null;
-            if (write) s.Version = WriteVersion;
-            return (BufferHeader*)s.Ptr;
-        }
-        internal int GetBufferLength(Entity e, TypeIndex t) { var h = GetBufferHeader(e, t, false); return h == null ? 0 : h->Length; }
-        internal byte* GetBufferElements(Entity e, TypeIndex t) { var h = GetBufferHeader(e, t); return h == null ? null : h->Ptr; }
-        internal void ResizeBufferRaw(Entity e, TypeIndex t, int length) { var h = GetBufferHeader(e, t); if (h != null) BufferHeader.Resize(h, length, t.Info.ElementSize); }
         internal List<Entity> GetEntitiesWith(TypeIndex t, bool includePrefabs = false)
         {
             var res = new List<Entity>();
@@ -478,9 +358,6 @@ namespace Unity.Entities
             foreach (var i in m_ByType[t.Value]) { var r = m_Entities[i]; if (r.Alive && (includePrefabs || r.Get(prefab) == null)) res.Add(r.Entity); }
             return res;
         }
-        internal TypeIndex[] GetComponentTypeIndices(Entity e) => Array.ConvertAll(GetArchetype(RecOrThrow(e)).Types, i => new TypeIndex(i));
-        internal uint GetChangeVersion(Entity e, TypeIndex t) => Rec(e)?.Get(t.Value)?.Version ?? 0;
-        internal int StructuralVersion => m_StructuralVersion;
 
         internal void DisposeAll()
         {
@@ -489,12 +366,5 @@ namespace Unity.Entities
             m_Entities.Clear();
             m_Disposed = true;
         }
-    }
-
-    public struct ComponentTypeSet
-    {
-        internal ComponentType[] Types;
-        public ComponentTypeSet(params ComponentType[] types) { Types = types; }
-        public int Length => Types?.Length ?? 0;
     }
 }

@@ -13,8 +13,6 @@ namespace Unity.Physics
         public uint CollidesWith;
         public int GroupIndex;
         public static readonly CollisionFilter Default = new CollisionFilter { BelongsTo = 0xffffffff, CollidesWith = 0xffffffff };
-        public static readonly CollisionFilter Zero;
-        public bool IsEmpty => BelongsTo == 0 || CollidesWith == 0;
         public static bool IsCollisionEnabled(CollisionFilter a, CollisionFilter b)
         {
             if (a.GroupIndex > 0 && a.GroupIndex == b.GroupIndex) return true;
@@ -52,8 +50,6 @@ namespace Unity.Physics
     public struct PhysicsWorldSingleton : IComponentData
     {
         internal EntityManager m_Manager;
-        public int NumBodies => m_Manager == null ? 0 : m_Manager.GetEntitiesWith(TypeManager.GetTypeIndex<PhysicsCollider>()).Count;
-        public bool CastRay(RaycastInput input) => CastRay(input, out _);
         public bool CastRay(RaycastInput input, out RaycastHit closestHit)
         {
             closestHit = default;

@@ -11,7 +11,6 @@ namespace Unity.Entities.Serialization
     {
         internal Scene m_Scene;
         public EntitySceneReference(Scene scene) { m_Scene = scene; }
-        public bool IsReferenceValid => m_Scene.IsValid();
         public bool Equals(EntitySceneReference o) => m_Scene == o.m_Scene;
         public override bool Equals(object o) => o is EntitySceneReference r && Equals(r);
         public override int GetHashCode() => m_Scene.GetHashCode();
@@ -47,7 +46,6 @@ namespace Unity.Scenes
             LoadedSuccessfully, LoadedWithSectionErrors, FailedLoadingSceneHeader,
         }
         public struct LoadParameters { public SceneLoadFlags Flags; public bool AutoLoad; public int Priority; }
-        [Flags] public enum UnloadParameters { Default = 0, DestroySceneProxyEntity = 2, DestroySectionProxyEntities = 4, DestroyMetaEntities = 8 }
 
         internal static event Action<World, Scene, List<Entity>> Baked;
 
@@ -73,21 +71,6 @@ namespace Unity.Scenes
             var em = world.EntityManager;
             if (!em.Exists(sceneEntity) || !em.HasComponent<SceneLoadRecord>(sceneEntity)) return SceneStreamingState.Unloaded;
             return em.GetComponentDataAny<SceneLoadRecord>(sceneEntity).State;
-        }
-
-        public static bool IsSceneLoaded(WorldUnmanaged world, Entity sceneEntity) => GetSceneStreamingState(world, sceneEntity) == SceneStreamingState.LoadedSuccessfully;
-
-        public static void UnloadScene(WorldUnmanaged world, Entity sceneEntity, UnloadParameters parameters = UnloadParameters.Default)
-        {
-            var em = world.EntityManager;
-            if (!em.Exists(sceneEntity) || !em.HasComponent<SceneLoadRecord>(sceneEntity)) return;
-            var rec = em.GetComponentDataAny<SceneLoadRecord>(sceneEntity);
-            foreach (var e in rec.Entities) if (em.Exists(e)) em.DestroyEntity(e);
-            rec.Entities.Clear();
-            rec.State = SceneStreamingState.Unloaded;
-            em.SetComponentDataAny(sceneEntity, rec);
-            em.RemoveComponent<RequestSceneLoaded>(sceneEntity);
-            if ((parameters & UnloadParameters.DestroySceneProxyEntity) != 0) em.DestroyEntity(sceneEntity);
         }
 
         public void OnUpdate(ref SystemState state)

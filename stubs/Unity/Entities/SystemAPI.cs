@@ -68,23 +68,8 @@ namespace Unity.Entities
         TSelf Add(List<ComponentType> l, params Type[] types) { foreach (var t in types) l.Add(ComponentType.ReadOnly(t)); return (TSelf)this; }
         public TSelf WithAll<A>() => Add(m_All, typeof(A));
         public TSelf WithAll<A, B>() => Add(m_All, typeof(A), typeof(B));
-        public TSelf WithAll<A, B, C>() => Add(m_All, typeof(A), typeof(B), typeof(C));
-        public TSelf WithAllRW<A>() => Add(m_All, typeof(A));
-        public TSelf WithAny<A>() => Add(m_Any, typeof(A));
-        public TSelf WithAny<A, B>() => Add(m_Any, typeof(A), typeof(B));
-        public TSelf WithAny<A, B, C>() => Add(m_Any, typeof(A), typeof(B), typeof(C));
-        public TSelf WithNone<A>() => Add(m_None, typeof(A));
-        public TSelf WithNone<A, B>() => Add(m_None, typeof(A), typeof(B));
-        public TSelf WithNone<A, B, C>() => Add(m_None, typeof(A), typeof(B), typeof(C));
         public TSelf WithPresent<A>() => Add(m_Present, typeof(A));
-        public TSelf WithPresent<A, B>() => Add(m_Present, typeof(A), typeof(B));
-        public TSelf WithDisabled<A>() => Add(m_Disabled, typeof(A));
-        public TSelf WithDisabled<A, B>() => Add(m_Disabled, typeof(A), typeof(B));
-        public TSelf WithAbsent<A>() => Add(m_Absent, typeof(A));
-        public TSelf WithAbsent<A, B>() => Add(m_Absent, typeof(A), typeof(B));
         public TSelf WithChangeFilter<A>() { m_Change.Add(TypeManager.GetTypeIndex<A>().Value); return (TSelf)this; }
-        public TSelf WithChangeFilter<A, B>() { WithChangeFilter<A>(); return WithChangeFilter<B>(); }
-        public TSelf WithOptions(EntityQueryOptions options) { m_Options = options; return (TSelf)this; }
 
         internal IEnumerable<EntityRecord> Records()
         {
@@ -145,40 +130,13 @@ namespace Unity.Entities
     public sealed class QueryEnumerable<T1, T2, T3, T4> : QueryEnumerableBase<QueryEnumerable<T1, T2, T3, T4>>, IEnumerable<(T1, T2, T3, T4)>
     {
         internal QueryEnumerable() : base((QItem<T1>.Type, QItem<T1>.Present), (QItem<T2>.Type, QItem<T2>.Present), (QItem<T3>.Type, QItem<T3>.Present), (QItem<T4>.Type, QItem<T4>.Present)) { }
-        public QueryEnumerableWithEntity<T1, T2, T3, T4> WithEntityAccess() => new QueryEnumerableWithEntity<T1, T2, T3, T4>(m_State, Lists, m_Change, m_Options);
         public IEnumerator<(T1, T2, T3, T4)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1, T2, T3, T4> : QueryEnumerableBase<QueryEnumerableWithEntity<T1, T2, T3, T4>>, IEnumerable<(T1, T2, T3, T4, Entity)>
-    {
-        internal QueryEnumerableWithEntity(SystemState s, List<ComponentType>[] l, List<int> c, EntityQueryOptions o) : base(s, l, c, o) { }
-        public IEnumerator<(T1, T2, T3, T4, Entity)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r), r.Entity); }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
     public sealed class QueryEnumerable<T1, T2, T3, T4, T5> : QueryEnumerableBase<QueryEnumerable<T1, T2, T3, T4, T5>>, IEnumerable<(T1, T2, T3, T4, T5)>
     {
         internal QueryEnumerable() : base((QItem<T1>.Type, QItem<T1>.Present), (QItem<T2>.Type, QItem<T2>.Present), (QItem<T3>.Type, QItem<T3>.Present), (QItem<T4>.Type, QItem<T4>.Present), (QItem<T5>.Type, QItem<T5>.Present)) { }
-        public QueryEnumerableWithEntity<T1, T2, T3, T4, T5> WithEntityAccess() => new QueryEnumerableWithEntity<T1, T2, T3, T4, T5>(m_State, Lists, m_Change, m_Options);
         public IEnumerator<(T1, T2, T3, T4, T5)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r), QItem<T5>.Get(M, r)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1, T2, T3, T4, T5> : QueryEnumerableBase<QueryEnumerableWithEntity<T1, T2, T3, T4, T5>>, IEnumerable<(T1, T2, T3, T4, T5, Entity)>
-    {
-        internal QueryEnumerableWithEntity(SystemState s, List<ComponentType>[] l, List<int> c, EntityQueryOptions o) : base(s, l, c, o) { }
-        public IEnumerator<(T1, T2, T3, T4, T5, Entity)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r), QItem<T5>.Get(M, r), r.Entity); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerable<T1, T2, T3, T4, T5, T6> : QueryEnumerableBase<QueryEnumerable<T1, T2, T3, T4, T5, T6>>, IEnumerable<(T1, T2, T3, T4, T5, T6)>
-    {
-        internal QueryEnumerable() : base((QItem<T1>.Type, QItem<T1>.Present), (QItem<T2>.Type, QItem<T2>.Present), (QItem<T3>.Type, QItem<T3>.Present), (QItem<T4>.Type, QItem<T4>.Present), (QItem<T5>.Type, QItem<T5>.Present), (QItem<T6>.Type, QItem<T6>.Present)) { }
-        public QueryEnumerableWithEntity<T1, T2, T3, T4, T5, T6> WithEntityAccess() => new QueryEnumerableWithEntity<T1, T2, T3, T4, T5, T6>(m_State, Lists, m_Change, m_Options);
-        public IEnumerator<(T1, T2, T3, T4, T5, T6)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r), QItem<T5>.Get(M, r), QItem<T6>.Get(M, r)); }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-    public sealed class QueryEnumerableWithEntity<T1, T2, T3, T4, T5, T6> : QueryEnumerableBase<QueryEnumerableWithEntity<T1, T2, T3, T4, T5, T6>>, IEnumerable<(T1, T2, T3, T4, T5, T6, Entity)>
-    {
-        internal QueryEnumerableWithEntity(SystemState s, List<ComponentType>[] l, List<int> c, EntityQueryOptions o) : base(s, l, c, o) { }
-        public IEnumerator<(T1, T2, T3, T4, T5, T6, Entity)> GetEnumerator() { foreach (var r in Records()) yield return (QItem<T1>.Get(M, r), QItem<T2>.Get(M, r), QItem<T3>.Get(M, r), QItem<T4>.Get(M, r), QItem<T5>.Get(M, r), QItem<T6>.Get(M, r), r.Entity); }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
     public static partial class SystemAPI
@@ -191,36 +149,16 @@ namespace Unity.Entities
         public static QueryEnumerable<T1, T2, T3> Query<T1, T2, T3>() => new QueryEnumerable<T1, T2, T3>();
         public static QueryEnumerable<T1, T2, T3, T4> Query<T1, T2, T3, T4>() => new QueryEnumerable<T1, T2, T3, T4>();
         public static QueryEnumerable<T1, T2, T3, T4, T5> Query<T1, T2, T3, T4, T5>() => new QueryEnumerable<T1, T2, T3, T4, T5>();
-        public static QueryEnumerable<T1, T2, T3, T4, T5, T6> Query<T1, T2, T3, T4, T5, T6>() => new QueryEnumerable<T1, T2, T3, T4, T5, T6>();
         public static EntityQueryBuilder QueryBuilder() => new EntityQueryBuilder(S);
-        public static TimeData Time => S.World.Time;
         public static T GetSingleton<T>() where T : struct => Single<T>().GetSingleton<T>();
         public static RefRW<T> GetSingletonRW<T>() where T : struct, IComponentData => Single<T>().GetSingletonRW<T>();
-        public static Entity GetSingletonEntity<T>() => Single<T>().GetSingletonEntity();
-        public static void SetSingleton<T>(T value) where T : struct, IComponentData => Single<T>().SetSingleton(value);
         public static bool HasSingleton<T>() => Single<T>().HasSingleton<T>();
-        public static bool TryGetSingleton<T>(out T value) where T : struct => Single<T>().TryGetSingleton(out value);
-        public static bool TryGetSingletonRW<T>(out RefRW<T> value) where T : struct, IComponentData => Single<T>().TryGetSingletonRW(out value);
-        public static bool TryGetSingletonEntity<T>(out Entity e) => Single<T>().TryGetSingletonEntity<T>(out e);
-        public static DynamicBuffer<T> GetSingletonBuffer<T>(bool isReadOnly = false) where T : struct, IBufferElementData => Single<T>().GetSingletonBuffer<T>(isReadOnly);
-        public static bool TryGetSingletonBuffer<T>(out DynamicBuffer<T> buffer, bool isReadOnly = false) where T : struct, IBufferElementData => Single<T>().TryGetSingletonBuffer(out buffer, isReadOnly);
         public static bool Exists(Entity e) => M.Exists(e);
         public static bool HasComponent<T>(Entity e) => M.HasComponent<T>(e);
-        public static bool HasBuffer<T>(Entity e) where T : struct, IBufferElementData => M.HasComponent<T>(e);
         public static T GetComponent<T>(Entity e) where T : struct, IComponentData => M.GetComponentDataAny<T>(e);
         public static RefRW<T> GetComponentRW<T>(Entity e) where T : struct, IComponentData { var s = M.SlotOrThrow<T>(e); s.Version = M.WriteVersion; return new RefRW<T>(s); }
-        public static RefRO<T> GetComponentRO<T>(Entity e) where T : struct, IComponentData => new RefRO<T>(M.SlotOrThrow<T>(e));
         public static void SetComponent<T>(Entity e, T value) where T : struct, IComponentData => M.SetComponentDataAny(e, value);
         public static bool IsComponentEnabled<T>(Entity e) where T : struct, IEnableableComponent => M.IsComponentEnabled<T>(e);
         public static void SetComponentEnabled<T>(Entity e, bool value) where T : struct, IEnableableComponent => M.SetComponentEnabled<T>(e, value);
-        public static bool IsBufferEnabled<T>(Entity e) where T : struct, IBufferElementData, IEnableableComponent => M.IsComponentEnabled<T>(e);
-        public static void SetBufferEnabled<T>(Entity e, bool value) where T : struct, IBufferElementData, IEnableableComponent => M.SetComponentEnabled<T>(e, value);
-        public static DynamicBuffer<T> GetBuffer<T>(Entity e) where T : struct, IBufferElementData => M.GetBuffer<T>(e);
-        public static ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => S.GetComponentLookup<T>(isReadOnly);
-        public static BufferLookup<T> GetBufferLookup<T>(bool isReadOnly = false) where T : struct, IBufferElementData => S.GetBufferLookup<T>(isReadOnly);
-        public static ComponentTypeHandle<T> GetComponentTypeHandle<T>(bool isReadOnly = false) where T : struct, IComponentData => S.GetComponentTypeHandle<T>(isReadOnly);
-        public static BufferTypeHandle<T> GetBufferTypeHandle<T>(bool isReadOnly = false) where T : struct, IBufferElementData => S.GetBufferTypeHandle<T>(isReadOnly);
-        public static EntityTypeHandle GetEntityTypeHandle() => default;
-        public static EntityStorageInfoLookup GetEntityStorageInfoLookup() => S.GetEntityStorageInfoLookup();
     }
 }

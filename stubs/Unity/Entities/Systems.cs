@@ -23,7 +23,6 @@ namespace Unity.Entities
         public EntityManager EntityManager { get; }
         public WorldUnmanaged Unmanaged => new WorldUnmanaged(this);
         public float MaximumDeltaTime { get; set; } = 1f / 3f;
-        public bool QuitUpdate { get; set; }
         internal uint GlobalSystemVersion = 1;
         internal readonly List<ComponentSystemBase> m_Systems = new List<ComponentSystemBase>();
         readonly Dictionary<Type, ComponentSystemBase> m_ByType = new Dictionary<Type, ComponentSystemBase>();
@@ -43,7 +42,6 @@ namespace Unity.Entities
         public void SetTime(TimeData time) => m_Time = time;
         public void PushTime(TimeData time) { m_TimeStack.Push(m_Time); m_Time = time; }
         public void PopTime() { if (m_TimeStack.Count > 0) m_Time = m_TimeStack.Pop(); }
-        public IReadOnlyList<ComponentSystemBase> Systems => m_Systems;
 
         internal uint WriteVersion => SystemState.Current != null && SystemState.Current.m_World == this ? GlobalSystemVersion : ++GlobalSystemVersion;
 
@@ -54,17 +52,7 @@ namespace Unity.Entities
             return null;
         }
         public T GetExistingSystemManaged<T>() where T : ComponentSystemBase => (T)GetExistingSystemManaged(typeof(T));
-        public T GetOrCreateSystemManaged<T>() where T : ComponentSystemBase => (T)(GetExistingSystemManaged(typeof(T)) ?? CreateSystemInternal(typeof(T)));
-        public ComponentSystemBase GetOrCreateSystemManaged(Type type) => GetExistingSystemManaged(type) ?? CreateSystemInternal(type);
-        public T CreateSystemManaged<T>() where T : ComponentSystemBase => (T)CreateSystemInternal(typeof(T));
-        public ComponentSystemBase CreateSystemManaged(Type type) => CreateSystemInternal(type);
-        public SystemHandle GetExistingSystem<T>() => GetExistingSystem(typeof(T));
         public SystemHandle GetExistingSystem(Type type) => m_ByType.TryGetValue(type, out var s) ? s.SystemHandle : SystemHandle.Null;
-        public SystemHandle GetOrCreateSystem<T>() => GetOrCreateSystem(typeof(T));
-        public SystemHandle GetOrCreateSystem(Type type) => (m_ByType.TryGetValue(type, out var s) ? s : CreateSystemInternal(type)).SystemHandle;
-        public SystemHandle CreateSystem<T>() => CreateSystemInternal(typeof(T)).SystemHandle;
-        public SystemHandle CreateSystem(Type type) => CreateSystemInternal(type).SystemHandle;
-        public void DestroySystem(SystemHandle handle) { if (handle.m_System != null) DestroySystemManaged(handle.m_System); }
         public void DestroySystemManaged(ComponentSystemBase system)
         {
             if (!m_Systems.Remove(system)) return;
@@ -136,22 +124,9 @@ namespace Unity.Entities
     {
         internal readonly World m_World;
         internal WorldUnmanaged(World world) { m_World = world; }
-        internal World ManagedWorld => m_World;
         public WorldFlags Flags => m_World.Flags;
-        public string Name => m_World.Name;
-        public bool IsCreated => m_World != null && m_World.IsCreated;
-        public ulong SequenceNumber => m_World.SequenceNumber;
         public TimeData Time => m_World.Time;
         public EntityManager EntityManager => m_World.EntityManager;
-        public float MaximumDeltaTime => m_World.MaximumDeltaTime;
-        public Unity.Collections.Allocator UpdateAllocator => Unity.Collections.Allocator.Temp;
-        public SystemHandle GetExistingUnmanagedSystem<T>() => m_World.GetExistingSystem(typeof(T));
-        public SystemHandle GetExistingSystem<T>() => m_World.GetExistingSystem(typeof(T));
-        public ref SystemState GetExistingSystemState<T>() => ref m_World.GetExistingSystemManaged(typeof(T)).m_State;
-        public ref SystemState ResolveSystemStateRef(SystemHandle handle) => ref handle.m_System.m_State;
-        public ref T GetUnsafeSystemRef<T>(SystemHandle handle) where T : struct => ref Unsafe.Unbox<T>(((UnmanagedSystem)handle.m_System).m_Box);
-        public ref T GetExistingSystemRef<T>() where T : struct => ref GetUnsafeSystemRef<T>(GetExistingSystem<T>());
-        public bool IsSystemValid(SystemHandle handle) => handle.m_System != null && m_World.m_Systems.Contains(handle.m_System);
         public bool Equals(WorldUnmanaged o) => m_World == o.m_World;
         public override bool Equals(object o) => o is WorldUnmanaged w && Equals(w);
         public override int GetHashCode() => m_World?.GetHashCode() ?? 0;
@@ -183,19 +158,10 @@ namespace Unity.Entities
         public World World => m_World;
         public WorldUnmanaged WorldUnmanaged => m_World.Unmanaged;
         public EntityManager EntityManager => m_World.EntityManager;
-        public bool Enabled { get => m_System.Enabled; set => m_System.Enabled = value; }
         public JobHandle Dependency { get; set; }
-        public SystemHandle SystemHandle => new SystemHandle(m_System);
         public uint LastSystemVersion { get; internal set; }
-        public uint GlobalSystemVersion => m_World.GlobalSystemVersion;
-        public string DebugName => m_System.m_Type?.FullName;
-        public EntityQuery[] EntityQueries => m_Queries.ToArray();
-        public ref readonly TimeData Time => ref Unsafe.AsRef(in m_World.m_TimeRef());
-
-        public void CompleteDependency() { }
         public void RequireForUpdate<T>() => RequireForUpdate(GetEntityQuery(new EntityQueryDesc { All = new[] { ComponentType.ReadOnly<T>() }, Options = EntityQueryOptions.IncludeSystems }.Normalize()));
         public void RequireForUpdate(EntityQuery query) { if (!m_Required.Contains(query)) m_Required.Add(query); }
-        public void RequireAnyForUpdate(params EntityQuery[] queries) => m_RequiredAny.Add(queries);
 
         public EntityQuery GetEntityQuery(params ComponentType[] types) => Register(EntityQueryDesc.FromTypes(types));
         public EntityQuery GetEntityQuery(params EntityQueryDesc[] desc) => Register(desc[0].Normalize());
@@ -215,16 +181,11 @@ namespace Unity.Entities
                 return m_Queries.Any(q => !q.IsEmptyIgnoreFilter);
             return true;
         }
-
-        public ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => new ComponentLookup<T>(EntityManager, isReadOnly);
-        public BufferLookup<T> GetBufferLookup<T>(bool isReadOnly = false) where T : struct, IBufferElementData => new BufferLookup<T>(EntityManager, isReadOnly);
-        public ComponentTypeHandle<T> GetComponentTypeHandle<T>(bool isReadOnly = false) where T : struct, IComponentData => new ComponentTypeHandle<T>(isReadOnly);
         public BufferTypeHandle<T> GetBufferTypeHandle<T>(bool isReadOnly = false) where T : struct, IBufferElementData => new BufferTypeHandle<T>(isReadOnly);
         public EntityTypeHandle GetEntityTypeHandle() => default;
-        public EntityStorageInfoLookup GetEntityStorageInfoLookup() => new EntityStorageInfoLookup(EntityManager);
     }
 
-    public partial class World { internal ref TimeData m_TimeRef() => ref m_Time; }
+    public partial class World { }
 
     public interface ISystem
     {
@@ -246,15 +207,10 @@ namespace Unity.Entities
         bool m_Enabled = true;
 
         public World World => m_State?.m_World;
-        public WorldUnmanaged WorldUnmanaged => World.Unmanaged;
         public EntityManager EntityManager => World.EntityManager;
         public bool Enabled { get => m_Enabled; set => m_Enabled = value; }
         public SystemHandle SystemHandle => new SystemHandle(this);
         public ref SystemState CheckedStateRef => ref m_State;
-        public uint LastSystemVersion => m_State.LastSystemVersion;
-        public uint GlobalSystemVersion => World.GlobalSystemVersion;
-        public ref readonly TimeData Time => ref m_State.Time;
-        public EntityQuery[] EntityQueries => m_State.EntityQueries;
 
         protected virtual void OnCreate() { }
         protected virtual void OnStartRunning() { }
@@ -265,8 +221,6 @@ namespace Unity.Entities
         internal virtual void CallStopRunning() => OnStopRunning();
         internal virtual void CallUpdate() { }
         internal virtual void CallDestroy() => OnDestroy();
-
-        public bool ShouldRunSystem() => m_State.ShouldRunSystem();
 
         internal bool InternalCreate()
         {
@@ -313,18 +267,8 @@ namespace Unity.Entities
             catch (Exception e) { UnityEngine.Debug.LogException(e); }
             finally { SystemState.Current = prev; }
         }
-
-        protected EntityQuery GetEntityQuery(params ComponentType[] types) => m_State.GetEntityQuery(types);
-        protected EntityQuery GetEntityQuery(params EntityQueryDesc[] desc) => m_State.GetEntityQuery(desc);
-        protected EntityQuery GetEntityQuery(EntityQueryBuilder builder) => m_State.GetEntityQuery(builder);
         public void RequireForUpdate<T>() => m_State.RequireForUpdate<T>();
         public void RequireForUpdate(EntityQuery query) => m_State.RequireForUpdate(query);
-        public void RequireAnyForUpdate(params EntityQuery[] queries) => m_State.RequireAnyForUpdate(queries);
-        public ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => m_State.GetComponentLookup<T>(isReadOnly);
-        public BufferLookup<T> GetBufferLookup<T>(bool isReadOnly = false) where T : struct, IBufferElementData => m_State.GetBufferLookup<T>(isReadOnly);
-        public ComponentTypeHandle<T> GetComponentTypeHandle<T>(bool isReadOnly = false) where T : struct, IComponentData => m_State.GetComponentTypeHandle<T>(isReadOnly);
-        public BufferTypeHandle<T> GetBufferTypeHandle<T>(bool isReadOnly = false) where T : struct, IBufferElementData => m_State.GetBufferTypeHandle<T>(isReadOnly);
-        public EntityTypeHandle GetEntityTypeHandle() => default;
         public override string ToString() => m_Type?.Name ?? GetType().Name;
     }
 
@@ -332,8 +276,6 @@ namespace Unity.Entities
     {
         protected abstract void OnUpdate();
         internal override void CallUpdate() => OnUpdate();
-        public JobHandle Dependency { get => m_State.Dependency; set => m_State.Dependency = value; }
-        protected void CompleteDependency() { }
     }
 
     [DisableAutoCreation]
@@ -352,7 +294,6 @@ namespace Unity.Entities
     public interface IRateManager
     {
         bool ShouldGroupUpdate(ComponentSystemGroup group);
-        float Timestep { get; set; }
     }
 
     public static class RateUtils
@@ -388,13 +329,9 @@ namespace Unity.Entities
         bool m_Dirty;
         public IRateManager RateManager { get; set; }
         public bool EnableSystemSorting { get; set; } = true;
-        public IReadOnlyList<ComponentSystemBase> ManagedSystems => m_Children;
-        public IReadOnlyList<ComponentSystemBase> Systems => m_Children;
 
         public void AddSystemToUpdateList(ComponentSystemBase system) { if (system != null && !m_Children.Contains(system)) { m_Children.Add(system); m_Dirty = true; } }
-        public void AddSystemToUpdateList(SystemHandle handle) => AddSystemToUpdateList(handle.m_System);
         public void RemoveSystemFromUpdateList(ComponentSystemBase system) { if (m_Children.Remove(system)) m_Dirty = true; }
-        public void RemoveSystemFromUpdateList(SystemHandle handle) => RemoveSystemFromUpdateList(handle.m_System);
 
         protected override void OnUpdate()
         {
@@ -462,7 +399,6 @@ namespace Unity.Entities
     public partial class FixedStepSimulationSystemGroup : ComponentSystemGroup
     {
         public FixedStepSimulationSystemGroup() { RateManager = new RateUtils.FixedRateCatchUpManager(1f / 60f); }
-        public float Timestep { get => RateManager?.Timestep ?? 0; set { if (RateManager != null) RateManager.Timestep = value; } }
     }
 
     [UpdateInGroup(typeof(InitializationSystemGroup), OrderFirst = true)]

@@ -8,7 +8,6 @@ namespace Unity.Burst
 {
     public enum FloatMode { Default, Strict, Deterministic, Fast }
     public enum FloatPrecision { Standard, High, Medium, Low }
-    public enum OptimizeFor { Default, Performance, Size, FastCompilation, Balanced }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Assembly)]
     public partial class BurstCompileAttribute : Attribute
@@ -17,54 +16,17 @@ namespace Unity.Burst
         public BurstCompileAttribute(FloatPrecision floatPrecision, FloatMode floatMode) { FloatPrecision = floatPrecision; FloatMode = floatMode; }
         public FloatMode FloatMode { get; set; }
         public FloatPrecision FloatPrecision { get; set; }
-        public OptimizeFor OptimizeFor { get; set; }
-        public bool CompileSynchronously { get; set; }
-        public bool Debug { get; set; }
-        public bool DisableSafetyChecks { get; set; }
         public bool DisableDirectCall { get; set; }
     }
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)] public sealed class BurstDiscardAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Struct | AttributeTargets.Method)] public sealed class NoAliasAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class BurstAuthorizedExternalMethodAttribute : Attribute { }
 
     public sealed partial class BurstCompilerOptions
     {
-        public bool IsEnabled => false;
-        public bool EnableBurstCompilation { get; set; }
-        public bool EnableBurstCompileSynchronously { get; set; }
-        public bool EnableBurstSafetyChecks { get; set; } = true;
-        public bool ForceEnableBurstSafetyChecks { get; set; }
     }
 
     public static partial class BurstCompiler
     {
         public static readonly BurstCompilerOptions Options = new BurstCompilerOptions();
-        public static bool IsEnabled => false;
-        public static FunctionPointer<T> CompileFunctionPointer<T>(T delegateMethod) where T : class => new FunctionPointer<T>(Marshal.GetFunctionPointerForDelegate(delegateMethod), delegateMethod);
-    }
-
-    public readonly partial struct FunctionPointer<T>
-    {
-        static readonly ConcurrentDictionary<IntPtr, object> s_Delegates = new ConcurrentDictionary<IntPtr, object>();
-        readonly IntPtr _ptr;
-        public FunctionPointer(IntPtr ptr) { _ptr = ptr; }
-        internal FunctionPointer(IntPtr ptr, object d) { _ptr = ptr; s_Delegates[ptr] = d; }
-        public IntPtr Value => _ptr;
-        public bool IsCreated => _ptr != IntPtr.Zero;
-        public T Invoke => s_Delegates.TryGetValue(_ptr, out var d) ? (T)d : (T)(object)Marshal.GetDelegateForFunctionPointer(_ptr, typeof(T));
-    }
-
-    public readonly unsafe partial struct SharedStatic<T> where T : struct
-    {
-        static readonly ConcurrentDictionary<(Type, Type), IntPtr> s_Buffers = new ConcurrentDictionary<(Type, Type), IntPtr>();
-        readonly void* _buffer;
-        SharedStatic(void* buffer) { _buffer = buffer; }
-        public ref T Data => ref Unsafe.AsRef<T>(_buffer);
-        public void* UnsafeDataPointer => _buffer;
-        public static SharedStatic<T> GetOrCreate<TContext>(uint alignment = 0) => Get(typeof(TContext), typeof(void));
-        public static SharedStatic<T> GetOrCreate<TContext, TSubContext>(uint alignment = 0) => Get(typeof(TContext), typeof(TSubContext));
-        public static SharedStatic<T> GetOrCreateUnsafe(uint alignment, long hashCode, long subHashCode) => throw new NotSupportedException("SharedStatic by hash is not part of the stand-in");
-        static SharedStatic<T> Get(Type a, Type b) => new SharedStatic<T>((void*)s_Buffers.GetOrAdd((a, b), _ => (IntPtr)NativeMemory.AllocZeroed((nuint)Math.Max(Unsafe.SizeOf<T>(), 1))));
     }
 }
 

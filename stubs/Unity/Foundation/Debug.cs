@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly object s_Lock = new object();
         internal static TextWriter Output;
         internal static event Action<LogType, string> MessageLogged;
-        public static bool isDebugBuild => true;
 
         internal static void Write(LogType type, string text)
         {
@@ -27,14 +26,5 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null");
         public static void LogException(Exception exception) => Write(LogType.Exception, exception?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message?.ToString() ?? "Assertion failed"); }
     }
 }

@@ -11,9 +11,6 @@ namespace Unity.Collections
 
     public interface IUTF8Bytes
     {
-        bool IsEmpty { get; }
-        int Length { get; set; }
-        int Capacity { get; set; }
     }
 
     // Layout of every fixed string: a ushort byte length, then the UTF-8 bytes and a terminating zero.
@@ -59,48 +56,17 @@ namespace Unity.Collections
         internal static int Hash(ReadOnlySpan<byte> b) { var h = new HashCode(); h.AddBytes(b); return h.ToHashCode(); }
     }
 
-    public static partial class FixedStringMethods
-    {
-        public static FormatError Append<T>(ref this T fs, char c) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(c.ToString()));
-        public static FormatError Append<T>(ref this T fs, int v) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-        public static FormatError Append<T>(ref this T fs, uint v) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-        public static FormatError Append<T>(ref this T fs, long v) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-        public static FormatError Append<T>(ref this T fs, ulong v) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-        public static FormatError Append<T>(ref this T fs, float v) where T : struct, IUTF8Bytes => FixedStringUtil.Append(ref fs, Encoding.UTF8.GetBytes(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-        public static CopyError CopyFrom<T>(ref this T fs, string s) where T : struct, IUTF8Bytes => FixedStringUtil.CopyFrom(ref fs, s);
-        public static CopyError CopyFromTruncated<T>(ref this T fs, string s) where T : struct, IUTF8Bytes => FixedStringUtil.CopyFrom(ref fs, s);
-        public static CopyError CopyFrom<T, T2>(ref this T fs, in T2 other) where T : struct, IUTF8Bytes where T2 : struct, IUTF8Bytes
-        {
-            FixedStringUtil.SetLen(ref fs, 0);
-            var o = other;
-            return FixedStringUtil.Append(ref fs, FixedStringUtil.Bytes(ref o)) == FormatError.None ? CopyError.None : CopyError.Truncation;
-        }
-        public static bool Contains<T>(ref this T fs, string s) where T : struct, IUTF8Bytes => FixedStringUtil.ToString(ref fs).Contains(s, StringComparison.Ordinal);
-        public static int IndexOf<T>(ref this T fs, string s) where T : struct, IUTF8Bytes => FixedStringUtil.Bytes(ref fs).IndexOf(Encoding.UTF8.GetBytes(s));
-        public static bool StartsWith<T>(ref this T fs, string s) where T : struct, IUTF8Bytes => FixedStringUtil.Bytes(ref fs).StartsWith(Encoding.UTF8.GetBytes(s));
-        public static void Clear<T>(ref this T fs) where T : struct, IUTF8Bytes => FixedStringUtil.SetLen(ref fs, 0);
-    }
-
     [Serializable, StructLayout(LayoutKind.Sequential, Size = 32)]
     public unsafe partial struct FixedString32Bytes : IUTF8Bytes, IEquatable<FixedString32Bytes>, IComparable<FixedString32Bytes>, IEquatable<string>
     {
         internal ushort utf8LengthInBytes;
         internal fixed byte bytes[30];
-        public static int UTF8MaxLengthInBytes => 29;
         public FixedString32Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString32Bytes(string s) => new FixedString32Bytes(s);
-        public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
-        public FormatError Append<T2>(in T2 other) where T2 : struct, IUTF8Bytes { var o = other; return FixedStringUtil.Append(ref this, FixedStringUtil.Bytes(ref o)); }
         public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
         public int Capacity { readonly get => 29; set { if (value > 29) throw new ArgumentOutOfRangeException(nameof(value)); } }
         public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
-        public byte this[int index]
-        {
-            readonly get { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); return bytes[index]; }
-            set { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); bytes[index] = value; }
-        }
-        public byte* GetUnsafePtr() => (byte*)Unsafe.AsPointer(ref bytes[0]);
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
         public override readonly int GetHashCode() => FixedStringUtil.Hash(Span);
@@ -108,8 +74,6 @@ namespace Unity.Collections
         public readonly bool Equals(string other) => ToString() == (other ?? "");
         public override readonly bool Equals(object obj) => obj switch { FixedString32Bytes f => Equals(f), string s => Equals(s), IUTF8Bytes u => ToString() == u.ToString(), _ => false };
         public readonly int CompareTo(FixedString32Bytes other) => Span.SequenceCompareTo(other.Span);
-        public static bool operator ==(in FixedString32Bytes a, in FixedString32Bytes b) => a.Equals(b);
-        public static bool operator !=(in FixedString32Bytes a, in FixedString32Bytes b) => !a.Equals(b);
     }
 
     [Serializable, StructLayout(LayoutKind.Sequential, Size = 64)]
@@ -117,21 +81,12 @@ namespace Unity.Collections
     {
         internal ushort utf8LengthInBytes;
         internal fixed byte bytes[62];
-        public static int UTF8MaxLengthInBytes => 61;
         public FixedString64Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString64Bytes(string s) => new FixedString64Bytes(s);
-        public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
-        public FormatError Append<T2>(in T2 other) where T2 : struct, IUTF8Bytes { var o = other; return FixedStringUtil.Append(ref this, FixedStringUtil.Bytes(ref o)); }
         public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
         public int Capacity { readonly get => 61; set { if (value > 61) throw new ArgumentOutOfRangeException(nameof(value)); } }
         public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
-        public byte this[int index]
-        {
-            readonly get { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); return bytes[index]; }
-            set { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); bytes[index] = value; }
-        }
-        public byte* GetUnsafePtr() => (byte*)Unsafe.AsPointer(ref bytes[0]);
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
         public override readonly int GetHashCode() => FixedStringUtil.Hash(Span);
@@ -139,8 +94,6 @@ namespace Unity.Collections
         public readonly bool Equals(string other) => ToString() == (other ?? "");
         public override readonly bool Equals(object obj) => obj switch { FixedString64Bytes f => Equals(f), string s => Equals(s), IUTF8Bytes u => ToString() == u.ToString(), _ => false };
         public readonly int CompareTo(FixedString64Bytes other) => Span.SequenceCompareTo(other.Span);
-        public static bool operator ==(in FixedString64Bytes a, in FixedString64Bytes b) => a.Equals(b);
-        public static bool operator !=(in FixedString64Bytes a, in FixedString64Bytes b) => !a.Equals(b);
     }
 
     [Serializable, StructLayout(LayoutKind.Sequential, Size = 128)]
@@ -148,21 +101,12 @@ namespace Unity.Collections
     {
         internal ushort utf8LengthInBytes;
         internal fixed byte bytes[126];
-        public static int UTF8MaxLengthInBytes => 125;
         public FixedString128Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString128Bytes(string s) => new FixedString128Bytes(s);
-        public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
-        public FormatError Append<T2>(in T2 other) where T2 : struct, IUTF8Bytes { var o = other; return FixedStringUtil.Append(ref this, FixedStringUtil.Bytes(ref o)); }
         public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
         public int Capacity { readonly get => 125; set { if (value > 125) throw new ArgumentOutOfRangeException(nameof(value)); } }
         public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
-        public byte this[int index]
-        {
-            readonly get { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); return bytes[index]; }
-            set { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); bytes[index] = value; }
-        }
-        public byte* GetUnsafePtr() => (byte*)Unsafe.AsPointer(ref bytes[0]);
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
         public override readonly int GetHashCode() => FixedStringUtil.Hash(Span);
@@ -170,8 +114,6 @@ namespace Unity.Collections
         public readonly bool Equals(string other) => ToString() == (other ?? "");
         public override readonly bool Equals(object obj) => obj switch { FixedString128Bytes f => Equals(f), string s => Equals(s), IUTF8Bytes u => ToString() == u.ToString(), _ => false };
         public readonly int CompareTo(FixedString128Bytes other) => Span.SequenceCompareTo(other.Span);
-        public static bool operator ==(in FixedString128Bytes a, in FixedString128Bytes b) => a.Equals(b);
-        public static bool operator !=(in FixedString128Bytes a, in FixedString128Bytes b) => !a.Equals(b);
     }
 
     [Serializable, StructLayout(LayoutKind.Sequential, Size = 512)]
@@ -179,7 +121,6 @@ namespace Unity.Collections
     {
         internal ushort utf8LengthInBytes;
         internal fixed byte bytes[510];
-        public static int UTF8MaxLengthInBytes => 509;
         public FixedString512Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString512Bytes(string s) => new FixedString512Bytes(s);
         public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
@@ -188,12 +129,6 @@ namespace Unity.Collections
         public int Capacity { readonly get => 509; set { if (value > 509) throw new ArgumentOutOfRangeException(nameof(value)); } }
         public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
-        public byte this[int index]
-        {
-            readonly get { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); return bytes[index]; }
-            set { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); bytes[index] = value; }
-        }
-        public byte* GetUnsafePtr() => (byte*)Unsafe.AsPointer(ref bytes[0]);
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
         public override readonly int GetHashCode() => FixedStringUtil.Hash(Span);
@@ -201,38 +136,5 @@ namespace Unity.Collections
         public readonly bool Equals(string other) => ToString() == (other ?? "");
         public override readonly bool Equals(object obj) => obj switch { FixedString512Bytes f => Equals(f), string s => Equals(s), IUTF8Bytes u => ToString() == u.ToString(), _ => false };
         public readonly int CompareTo(FixedString512Bytes other) => Span.SequenceCompareTo(other.Span);
-        public static bool operator ==(in FixedString512Bytes a, in FixedString512Bytes b) => a.Equals(b);
-        public static bool operator !=(in FixedString512Bytes a, in FixedString512Bytes b) => !a.Equals(b);
-    }
-
-    [Serializable, StructLayout(LayoutKind.Sequential, Size = 4096)]
-    public unsafe partial struct FixedString4096Bytes : IUTF8Bytes, IEquatable<FixedString4096Bytes>, IComparable<FixedString4096Bytes>, IEquatable<string>
-    {
-        internal ushort utf8LengthInBytes;
-        internal fixed byte bytes[4094];
-        public static int UTF8MaxLengthInBytes => 4093;
-        public FixedString4096Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
-        public static implicit operator FixedString4096Bytes(string s) => new FixedString4096Bytes(s);
-        public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
-        public FormatError Append<T2>(in T2 other) where T2 : struct, IUTF8Bytes { var o = other; return FixedStringUtil.Append(ref this, FixedStringUtil.Bytes(ref o)); }
-        public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
-        public int Capacity { readonly get => 4093; set { if (value > 4093) throw new ArgumentOutOfRangeException(nameof(value)); } }
-        public readonly bool IsEmpty => utf8LengthInBytes == 0;
-        public readonly string Value => ToString();
-        public byte this[int index]
-        {
-            readonly get { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); return bytes[index]; }
-            set { if ((uint)index >= utf8LengthInBytes) throw new IndexOutOfRangeException(); bytes[index] = value; }
-        }
-        public byte* GetUnsafePtr() => (byte*)Unsafe.AsPointer(ref bytes[0]);
-        internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
-        public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
-        public override readonly int GetHashCode() => FixedStringUtil.Hash(Span);
-        public readonly bool Equals(FixedString4096Bytes other) => Span.SequenceEqual(other.Span);
-        public readonly bool Equals(string other) => ToString() == (other ?? "");
-        public override readonly bool Equals(object obj) => obj switch { FixedString4096Bytes f => Equals(f), string s => Equals(s), IUTF8Bytes u => ToString() == u.ToString(), _ => false };
-        public readonly int CompareTo(FixedString4096Bytes other) => Span.SequenceCompareTo(other.Span);
-        public static bool operator ==(in FixedString4096Bytes a, in FixedString4096Bytes b) => a.Equals(b);
-        public static bool operator !=(in FixedString4096Bytes a, in FixedString4096Bytes b) => !a.Equals(b);
     }
 }

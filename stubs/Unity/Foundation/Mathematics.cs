@@ -12,22 +12,11 @@ namespace Unity.Mathematics
         public float x, y;
         public float2(float x, float y) { this.x = x; this.y = y; }
         public float2(float v) { x = y = v; }
-        public static readonly float2 zero;
-        public static implicit operator float2(float v) => new float2(v);
         public static implicit operator float2(UnityEngine.Vector2 v) => new float2(v.x, v.y);
-        public static implicit operator UnityEngine.Vector2(float2 v) => new UnityEngine.Vector2(v.x, v.y);
         public static float2 operator +(float2 a, float2 b) => new float2(a.x + b.x, a.y + b.y);
         public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
-        public static float2 operator *(float2 a, float2 b) => new float2(a.x * b.x, a.y * b.y);
-        public static float2 operator /(float2 a, float2 b) => new float2(a.x / b.x, a.y / b.y);
-        public static float2 operator *(float2 a, float b) => new float2(a.x * b, a.y * b);
-        public static float2 operator *(float a, float2 b) => new float2(a * b.x, a * b.y);
-        public static float2 operator /(float2 a, float b) => new float2(a.x / b, a.y / b);
-        public static float2 operator -(float2 a) => new float2(-a.x, -a.y);
         public static bool operator ==(float2 a, float2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(float2 a, float2 b) => !(a == b);
-        public float this[int i] { get => i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException(); set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
-        public float2 yx => new float2(y, x);
         public bool Equals(float2 o) => x.Equals(o.x) && y.Equals(o.y);
         public override bool Equals(object o) => o is float2 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -42,26 +31,19 @@ namespace Unity.Mathematics
         public float3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public float3(float2 xy, float z) { x = xy.x; y = xy.y; this.z = z; }
         public float3(float v) { x = y = z = v; }
-        public static readonly float3 zero;
         public static implicit operator float3(float v) => new float3(v);
         public static implicit operator float3(UnityEngine.Vector3 v) => new float3(v.x, v.y, v.z);
         public static implicit operator UnityEngine.Vector3(float3 v) => new UnityEngine.Vector3(v.x, v.y, v.z);
         public static float3 operator +(float3 a, float3 b) => new float3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static float3 operator -(float3 a, float3 b) => new float3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static float3 operator *(float3 a, float3 b) => new float3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static float3 operator /(float3 a, float3 b) => new float3(a.x / b.x, a.y / b.y, a.z / b.z);
         public static float3 operator *(float3 a, float b) => new float3(a.x * b, a.y * b, a.z * b);
         public static float3 operator *(float a, float3 b) => new float3(a * b.x, a * b.y, a * b.z);
         public static float3 operator /(float3 a, float b) => new float3(a.x / b, a.y / b, a.z / b);
-        public static float3 operator +(float3 a, float b) => new float3(a.x + b, a.y + b, a.z + b);
-        public static float3 operator -(float3 a, float b) => new float3(a.x - b, a.y - b, a.z - b);
         public static float3 operator -(float3 a) => new float3(-a.x, -a.y, -a.z);
         public static bool operator ==(float3 a, float3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool operator !=(float3 a, float3 b) => !(a == b);
         public float this[int i] { get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException(); } } }
-        public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float2 xz { get => new float2(x, z); set { x = value.x; z = value.y; } }
-        public float2 yz { get => new float2(y, z); set { y = value.x; z = value.y; } }
         public bool Equals(float3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
         public override bool Equals(object o) => o is float3 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -76,23 +58,13 @@ namespace Unity.Mathematics
         public float4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public float4(float3 xyz, float w) { x = xyz.x; y = xyz.y; z = xyz.z; this.w = w; }
         public float4(float v) { x = y = z = w = v; }
-        public static readonly float4 zero;
-        public static implicit operator float4(float v) => new float4(v);
-        public static implicit operator float4(UnityEngine.Vector4 v) => new float4(v.x, v.y, v.z, v.w);
-        public static implicit operator UnityEngine.Vector4(float4 v) => new UnityEngine.Vector4(v.x, v.y, v.z, v.w);
         public static float4 operator +(float4 a, float4 b) => new float4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-        public static float4 operator -(float4 a, float4 b) => new float4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static float4 operator *(float4 a, float4 b) => new float4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        public static float4 operator /(float4 a, float4 b) => new float4(a.x / b.x, a.y / b.y, a.z / b.z, a.w / b.w);
         public static float4 operator *(float4 a, float b) => new float4(a.x * b, a.y * b, a.z * b, a.w * b);
-        public static float4 operator *(float a, float4 b) => b * a;
         public static float4 operator /(float4 a, float b) => new float4(a.x / b, a.y / b, a.z / b, a.w / b);
-        public static float4 operator -(float4 a) => new float4(-a.x, -a.y, -a.z, -a.w);
         public static bool operator ==(float4 a, float4 b) => a.x == b.x && a.y == b.y && a.z == b.z && a.w == b.w;
         public static bool operator !=(float4 a, float4 b) => !(a == b);
         public float this[int i] { get => i switch { 0 => x, 1 => y, 2 => z, 3 => w, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException(); } } }
         public float3 xyz { get => new float3(x, y, z); set { x = value.x; y = value.y; z = value.z; } }
-        public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
         public bool Equals(float4 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is float4 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -105,12 +77,6 @@ namespace Unity.Mathematics
     {
         public int x, y;
         public int2(int x, int y) { this.x = x; this.y = y; }
-        public static implicit operator int2(int v) => new int2(v, v);
-        public static int2 operator +(int2 a, int2 b) => new int2(a.x + b.x, a.y + b.y);
-        public static int2 operator -(int2 a, int2 b) => new int2(a.x - b.x, a.y - b.y);
-        public static int2 operator *(int2 a, int2 b) => new int2(a.x * b.x, a.y * b.y);
-        public static bool operator ==(int2 a, int2 b) => a.Equals(b);
-        public static bool operator !=(int2 a, int2 b) => !a.Equals(b);
         public bool Equals(int2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is int2 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -122,14 +88,8 @@ namespace Unity.Mathematics
     {
         public int x, y, z;
         public int3(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
-        public static implicit operator int3(int v) => new int3(v, v, v);
         public static implicit operator float3(int3 v) => new float3(v.x, v.y, v.z);
         public static implicit operator int3(UnityEngine.Vector3Int v) => new int3(v.x, v.y, v.z);
-        public static int3 operator +(int3 a, int3 b) => new int3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static int3 operator -(int3 a, int3 b) => new int3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static int3 operator *(int3 a, int3 b) => new int3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static bool operator ==(int3 a, int3 b) => a.Equals(b);
-        public static bool operator !=(int3 a, int3 b) => !a.Equals(b);
         public bool Equals(int3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is int3 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -141,8 +101,6 @@ namespace Unity.Mathematics
     {
         public uint x, y;
         public uint2(uint x, uint y) { this.x = x; this.y = y; }
-        public static uint2 operator *(uint2 a, uint2 b) => new uint2(a.x * b.x, a.y * b.y);
-        public static uint2 operator +(uint2 a, uint2 b) => new uint2(a.x + b.x, a.y + b.y);
         public bool Equals(uint2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is uint2 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -154,10 +112,6 @@ namespace Unity.Mathematics
     {
         public uint x, y, z;
         public uint3(uint x, uint y, uint z) { this.x = x; this.y = y; this.z = z; }
-        public static uint3 operator *(uint3 a, uint3 b) => new uint3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static uint3 operator +(uint3 a, uint3 b) => new uint3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static uint3 operator -(uint3 a, uint3 b) => new uint3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static implicit operator float3(uint3 v) => new float3(v.x, v.y, v.z);
         public bool Equals(uint3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is uint3 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);
@@ -179,7 +133,6 @@ namespace Unity.Mathematics
     public partial struct float3x3 : IEquatable<float3x3>
     {
         public float3 c0, c1, c2;
-        public static readonly float3x3 identity = new float3x3(new float3(1, 0, 0), new float3(0, 1, 0), new float3(0, 0, 1));
         public float3x3(float3 c0, float3 c1, float3 c2) { this.c0 = c0; this.c1 = c1; this.c2 = c2; }
         public float3x3(quaternion q)
         {
@@ -199,7 +152,6 @@ namespace Unity.Mathematics
     {
         public float4 c0, c1, c2, c3;
         public static readonly float4x4 identity = new float4x4(new float4(1, 0, 0, 0), new float4(0, 1, 0, 0), new float4(0, 0, 1, 0), new float4(0, 0, 0, 1));
-        public static readonly float4x4 zero;
         public float4x4(float4 c0, float4 c1, float4 c2, float4 c3) { this.c0 = c0; this.c1 = c1; this.c2 = c2; this.c3 = c3; }
         public float4x4(float3x3 r, float3 t) { c0 = new float4(r.c0, 0); c1 = new float4(r.c1, 0); c2 = new float4(r.c2, 0); c3 = new float4(t, 1); }
         public float4x4(quaternion q, float3 t) : this(new float3x3(q), t) { }
@@ -208,8 +160,6 @@ namespace Unity.Mathematics
             var m = new float3x3(r);
             return new float4x4(new float4(m.c0 * s.x, 0), new float4(m.c1 * s.y, 0), new float4(m.c2 * s.z, 0), new float4(t, 1));
         }
-        public static float4x4 Translate(float3 t) => new float4x4(float3x3.identity, t);
-        public static float4x4 Scale(float s) => Scale(new float3(s));
         public static float4x4 Scale(float3 s) => new float4x4(new float4(s.x, 0, 0, 0), new float4(0, s.y, 0, 0), new float4(0, 0, s.z, 0), new float4(0, 0, 0, 1));
         public float4 this[int i] { get => i switch { 0 => c0, 1 => c1, 2 => c2, 3 => c3, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: c0 = value; break; case 1: c1 = value; break; case 2: c2 = value; break; case 3: c3 = value; break; default: throw new IndexOutOfRangeException(); } } }
         public bool Equals(float4x4 o) => c0.Equals(o.c0) && c1.Equals(o.c1) && c2.Equals(o.c2) && c3.Equals(o.c3);
@@ -241,12 +191,6 @@ namespace Unity.Mathematics
         public static quaternion RotateX(float a) => new quaternion(MathF.Sin(a * 0.5f), 0, 0, MathF.Cos(a * 0.5f));
         public static quaternion RotateY(float a) => new quaternion(0, MathF.Sin(a * 0.5f), 0, MathF.Cos(a * 0.5f));
         public static quaternion RotateZ(float a) => new quaternion(0, 0, MathF.Sin(a * 0.5f), MathF.Cos(a * 0.5f));
-        public static quaternion AxisAngle(float3 axis, float angle) { float s = MathF.Sin(angle * 0.5f); return new quaternion(new float4(math.normalize(axis) * s, MathF.Cos(angle * 0.5f))); }
-        public static quaternion EulerXYZ(float3 r) => math.mul(RotateZ(r.z), math.mul(RotateY(r.y), RotateX(r.x)));
-        public static quaternion EulerXYZ(float x, float y, float z) => EulerXYZ(new float3(x, y, z));
-        public static quaternion EulerZXY(float3 r) => math.mul(RotateY(r.y), math.mul(RotateX(r.x), RotateZ(r.z)));
-        public static quaternion EulerZXY(float x, float y, float z) => EulerZXY(new float3(x, y, z));
-        public static quaternion Euler(float x, float y, float z, math.RotationOrder order = math.RotationOrder.ZXY) => Euler(new float3(x, y, z), order);
         public static quaternion Euler(float3 r, math.RotationOrder order = math.RotationOrder.ZXY)
         {
             quaternion qx = RotateX(r.x), qy = RotateY(r.y), qz = RotateZ(r.z);
@@ -260,19 +204,6 @@ namespace Unity.Mathematics
                 _ => math.mul(qy, math.mul(qx, qz)),
             };
         }
-        public static quaternion LookRotation(float3 forward, float3 up)
-        {
-            float3 f = math.normalize(forward), r = math.normalize(math.cross(up, f));
-            return new quaternion(new float3x3(r, math.cross(f, r), f));
-        }
-        public static quaternion LookRotationSafe(float3 forward, float3 up)
-        {
-            float fl = math.length(forward), ul = math.length(up);
-            if (fl < 1e-6f || ul < 1e-6f) return identity;
-            float3 f = forward / fl, c = math.cross(up / ul, f);
-            if (math.length(c) < 1e-6f) return identity;
-            return LookRotation(f, up);
-        }
         public bool Equals(quaternion o) => value.Equals(o.value);
         public override bool Equals(object o) => o is quaternion v && Equals(v);
         public override int GetHashCode() => value.GetHashCode();
@@ -281,22 +212,9 @@ namespace Unity.Mathematics
     }
 
     [Serializable, StructLayout(LayoutKind.Sequential)]
-    public partial struct RigidTransform
-    {
-        public quaternion rot;
-        public float3 pos;
-        public static readonly RigidTransform identity = new RigidTransform(quaternion.identity, float3.zero);
-        public RigidTransform(quaternion rotation, float3 translation) { rot = rotation; pos = translation; }
-    }
-
-    [Serializable, StructLayout(LayoutKind.Sequential)]
     public partial struct AABB : IEquatable<AABB>
     {
         public float3 Center, Extents;
-        public float3 Size => Extents * 2;
-        public float3 Min => Center - Extents;
-        public float3 Max => Center + Extents;
-        public bool Contains(float3 p) { var d = math.abs(p - Center); return d.x <= Extents.x && d.y <= Extents.y && d.z <= Extents.z; }
         public bool Equals(AABB o) => Center.Equals(o.Center) && Extents.Equals(o.Extents);
         public override bool Equals(object o) => o is AABB v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(Center, Extents);

@@ -23,30 +23,15 @@ namespace Unity.Profiling
         readonly string m_Name;
         public ProfilerMarker(string name) { m_Name = name; }
         public ProfilerMarker(ProfilerCategory category, string name) { m_Name = name; }
-        public string Name => m_Name;
         public void Begin() { }
-        public void Begin(UnityEngine.Object contextUnityObject) { }
         public void End() { }
-        public AutoScope Auto() => new AutoScope(this);
-        public readonly struct AutoScope : IDisposable
-        {
-            readonly ProfilerMarker m_Marker;
-            internal AutoScope(ProfilerMarker marker) { m_Marker = marker; marker.Begin(); }
-            public void Dispose() => m_Marker.End();
-        }
     }
 }
 
 namespace Unity.Properties
 {
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class CreatePropertyAttribute : Attribute { public bool ReadOnly { get; set; } }
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class DontCreatePropertyAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
-    public sealed class GeneratePropertyBagAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Assembly)]
-    public sealed class GeneratePropertyBagsForAssemblyAttribute : Attribute { }
+    public sealed class CreatePropertyAttribute : Attribute { }
 }
 
 namespace Unity.Core

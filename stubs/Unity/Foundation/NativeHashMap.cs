@@ -10,9 +10,7 @@ namespace Unity.Collections
     public partial struct KVPair<TKey, TValue> where TKey : struct where TValue : struct
     {
         internal TKey m_Key; internal TValue m_Value;
-        public TKey Key => m_Key;
         public TValue Value => m_Value;
-        public void GetKeyValue(out TKey key, out TValue value) { key = m_Key; value = m_Value; }
         public override string ToString() => $"{m_Key}: {m_Value}";
     }
 
@@ -33,8 +31,6 @@ namespace Unity.Collections
         public HashMapData(int capacity) { Map = new Dictionary<TKey, TValue>(Math.Max(capacity, 0)); Capacity = capacity; }
         public bool TryAdd(TKey k, TValue v) { lock (this) { if (!Map.TryAdd(k, v)) return false; if (Map.Count > Capacity) Capacity = Map.Count; return true; } }
         public void Set(TKey k, TValue v) { lock (this) { Map[k] = v; if (Map.Count > Capacity) Capacity = Map.Count; } }
-        public NativeArray<TKey> Keys(Allocator a) { var r = new NativeArray<TKey>(Map.Count, a); int i = 0; foreach (var k in Map.Keys) r[i++] = k; return r; }
-        public NativeArray<TValue> Values(Allocator a) { var r = new NativeArray<TValue>(Map.Count, a); int i = 0; foreach (var v in Map.Values) r[i++] = v; return r; }
     }
 
     internal static class HashMapOps
@@ -60,35 +56,20 @@ namespace Unity.Collections
         public NativeHashMap(int initialCapacity, Allocator allocator) { m_Id = NativeTable.Add(new HashMapData<TKey, TValue>(initialCapacity), allocator); }
         internal readonly HashMapData<TKey, TValue> Data => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id);
         public readonly bool IsCreated => m_Id != 0;
-        public readonly bool IsEmpty => Data.Map.Count == 0;
-        public readonly int Count => Data.Map.Count;
-        public int Capacity { readonly get => Data.Capacity; set { var d = Data; d.Capacity = Math.Max(value, d.Map.Count); } }
         public TValue this[TKey key]
         {
             readonly get => Data.Map.TryGetValue(key, out var v) ? v : throw new ArgumentException($"Key: {key} is not present.");
             set => Data.Set(key, value);
         }
-        public readonly bool TryAdd(TKey key, TValue item) => Data.TryAdd(key, item);
         public readonly void Add(TKey key, TValue item) { if (!Data.TryAdd(key, item)) throw new ArgumentException($"An item with the same key has already been added: {key}"); }
         public readonly bool Remove(TKey key) { var d = Data; lock (d) return d.Map.Remove(key); }
         public readonly bool TryGetValue(TKey key, out TValue item) => Data.Map.TryGetValue(key, out item);
         public readonly bool ContainsKey(TKey key) => Data.Map.ContainsKey(key);
-        public readonly void Clear() => Data.Map.Clear();
-        public readonly NativeArray<TKey> GetKeyArray(Allocator allocator) => Data.Keys(allocator);
-        public readonly NativeArray<TValue> GetValueArray(Allocator allocator) => Data.Values(allocator);
         public readonly NativeKeyValueArrays<TKey, TValue> GetKeyValueArrays(Allocator allocator) => HashMapOps.Both(Data.Map, allocator);
         public void Dispose() { NativeTable.Free(m_Id); this = default; }
         public JobHandle Dispose(JobHandle inputDeps) { Dispose(); return inputDeps; }
-        public readonly NativeHashMap<TKey, TValue> AsReadOnly() => this;
         public readonly IEnumerator<KVPair<TKey, TValue>> GetEnumerator() => HashMapOps.Enumerate(Data.Map);
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public readonly ParallelWriter AsParallelWriter() => new ParallelWriter { m_Id = m_Id };
-        public struct ParallelWriter
-        {
-            internal int m_Id;
-            public readonly int Capacity => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id).Capacity;
-            public readonly bool TryAdd(TKey key, TValue item) => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id).TryAdd(key, item);
-        }
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -97,34 +78,15 @@ namespace Unity.Collections
         internal int m_Id;
         public NativeParallelHashMap(int capacity, Allocator allocator) { m_Id = NativeTable.Add(new HashMapData<TKey, TValue>(capacity), allocator); }
         internal readonly HashMapData<TKey, TValue> Data => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id);
-        public readonly bool IsCreated => m_Id != 0;
-        public readonly bool IsEmpty => Data.Map.Count == 0;
-        public readonly int Count() => Data.Map.Count;
-        public int Capacity { readonly get => Data.Capacity; set { var d = Data; d.Capacity = Math.Max(value, d.Map.Count); } }
-        public TValue this[TKey key]
-        {
-            readonly get => Data.Map.TryGetValue(key, out var v) ? v : throw new ArgumentException($"Key: {key} is not present in the NativeParallelHashMap.");
-            set => Data.Set(key, value);
-        }
-        public readonly bool TryAdd(TKey key, TValue item) => Data.TryAdd(key, item);
-        public readonly void Add(TKey key, TValue item) { if (!Data.TryAdd(key, item)) throw new ArgumentException($"An item with the same key has already been added: {key}"); }
-        public readonly bool Remove(TKey key) { var d = Data; lock (d) return d.Map.Remove(key); }
-        public readonly bool TryGetValue(TKey key, out TValue item) => Data.Map.TryGetValue(key, out item);
-        public readonly bool ContainsKey(TKey key) => Data.Map.ContainsKey(key);
         public readonly void Clear() => Data.Map.Clear();
-        public readonly NativeArray<TKey> GetKeyArray(Allocator allocator) => Data.Keys(allocator);
-        public readonly NativeArray<TValue> GetValueArray(Allocator allocator) => Data.Values(allocator);
-        public readonly NativeKeyValueArrays<TKey, TValue> GetKeyValueArrays(Allocator allocator) => HashMapOps.Both(Data.Map, allocator);
         public void Dispose() { NativeTable.Free(m_Id); this = default; }
         public JobHandle Dispose(JobHandle inputDeps) { Dispose(); return inputDeps; }
-        public readonly NativeParallelHashMap<TKey, TValue> AsReadOnly() => this;
         public readonly IEnumerator<KVPair<TKey, TValue>> GetEnumerator() => HashMapOps.Enumerate(Data.Map);
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public readonly ParallelWriter AsParallelWriter() => new ParallelWriter { m_Id = m_Id };
         public struct ParallelWriter
         {
             internal int m_Id;
-            public readonly int Capacity => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id).Capacity;
             public readonly bool TryAdd(TKey key, TValue item) => NativeTable.Get<HashMapData<TKey, TValue>>(m_Id).TryAdd(key, item);
         }
     }
@@ -134,7 +96,6 @@ namespace Unity.Collections
         internal TKey key;
         internal int NextEntryIndex;
         internal int EntryIndex;
-        public readonly int GetEntryIndex() => EntryIndex;
     }
 
     // Entries chained per key, newest first; removed slots go to a free list.
@@ -185,7 +146,6 @@ namespace Unity.Collections
                 return n;
             }
         }
-        public void Clear() { lock (this) { Heads.Clear(); Keys.Clear(); Values.Clear(); Next.Clear(); Free.Clear(); Count = 0; } }
         public IEnumerable<int> Live() { for (int i = 0; i < Next.Count; i++) if (Next[i] != -2) yield return i; }
     }
 
@@ -195,16 +155,9 @@ namespace Unity.Collections
         internal int m_Id;
         public NativeParallelMultiHashMap(int capacity, Allocator allocator) { m_Id = NativeTable.Add(new MultiHashMapData<TKey, TValue> { Capacity = capacity }, allocator); }
         internal readonly MultiHashMapData<TKey, TValue> Data => NativeTable.Get<MultiHashMapData<TKey, TValue>>(m_Id);
-        public readonly bool IsCreated => m_Id != 0;
-        public readonly bool IsEmpty => Data.Count == 0;
-        public readonly int Count() => Data.Count;
-        public int Capacity { readonly get => Data.Capacity; set { var d = Data; d.Capacity = Math.Max(value, d.Count); } }
         public readonly void Add(TKey key, TValue item) => Data.Add(key, item);
         public readonly int Remove(TKey key) => Data.RemoveKey(key);
         public readonly void Remove(NativeParallelMultiHashMapIterator<TKey> it) => Data.RemoveEntry(it.key, it.EntryIndex);
-        public readonly bool ContainsKey(TKey key) => Data.Heads.ContainsKey(key);
-        public readonly int CountValuesForKey(TKey key) { var d = Data; int n = 0; if (d.Heads.TryGetValue(key, out var e)) for (; e >= 0; e = d.Next[e]) n++; return n; }
-        public readonly void Clear() => Data.Clear();
         public readonly bool TryGetFirstValue(TKey key, out TValue item, out NativeParallelMultiHashMapIterator<TKey> it)
         {
             it = new NativeParallelMultiHashMapIterator<TKey> { key = key, EntryIndex = -1, NextEntryIndex = -1 };
@@ -223,13 +176,6 @@ namespace Unity.Collections
             it.EntryIndex = e; it.NextEntryIndex = d.Next[e]; item = d.Values[e];
             return true;
         }
-        public readonly bool SetValue(TValue item, NativeParallelMultiHashMapIterator<TKey> it)
-        {
-            var d = Data;
-            if (it.EntryIndex < 0 || it.EntryIndex >= d.Next.Count || d.Next[it.EntryIndex] == -2) return false;
-            d.Values[it.EntryIndex] = item;
-            return true;
-        }
         public readonly Enumerator GetValuesForKey(TKey key) => new Enumerator { m_Map = this, m_Key = key, m_First = true };
         public struct Enumerator : IEnumerator<TValue>
         {
@@ -243,7 +189,6 @@ namespace Unity.Collections
             public TValue Current => m_Value;
             object IEnumerator.Current => Current;
             public void Dispose() { }
-            public Enumerator GetEnumerator() => this;
         }
         public readonly (NativeArray<TKey>, int) GetUniqueKeyArray(Allocator allocator)
         {
@@ -255,14 +200,6 @@ namespace Unity.Collections
             foreach (var k in d.Heads.Keys) for (int e = d.Next[d.Heads[k]]; e >= 0; e = d.Next[e]) keys[i++] = k;
             return (keys, unique);
         }
-        public readonly NativeArray<TKey> GetKeyArray(Allocator allocator) { var d = Data; var r = new NativeArray<TKey>(d.Count, allocator); int i = 0; foreach (var e in d.Live()) r[i++] = d.Keys[e]; return r; }
-        public readonly NativeArray<TValue> GetValueArray(Allocator allocator) { var d = Data; var r = new NativeArray<TValue>(d.Count, allocator); int i = 0; foreach (var e in d.Live()) r[i++] = d.Values[e]; return r; }
-        public readonly NativeKeyValueArrays<TKey, TValue> GetKeyValueArrays(Allocator allocator)
-        {
-            var d = Data; var r = new NativeKeyValueArrays<TKey, TValue>(d.Count, allocator, NativeArrayOptions.ClearMemory); int i = 0;
-            foreach (var e in d.Live()) { r.Keys[i] = d.Keys[e]; r.Values[i] = d.Values[e]; i++; }
-            return r;
-        }
         public void Dispose() { NativeTable.Free(m_Id); this = default; }
         public JobHandle Dispose(JobHandle inputDeps) { Dispose(); return inputDeps; }
         public readonly IEnumerator<KeyValue<TKey, TValue>> GetEnumerator()
@@ -272,38 +209,11 @@ namespace Unity.Collections
             return list.GetEnumerator();
         }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public readonly ParallelWriter AsParallelWriter() => new ParallelWriter { m_Id = m_Id };
-        public struct ParallelWriter
-        {
-            internal int m_Id;
-            public readonly int Capacity => NativeTable.Get<MultiHashMapData<TKey, TValue>>(m_Id).Capacity;
-            public readonly void Add(TKey key, TValue item) => NativeTable.Get<MultiHashMapData<TKey, TValue>>(m_Id).Add(key, item);
-        }
     }
 
     public partial struct KeyValue<TKey, TValue> where TKey : struct where TValue : struct
     {
         internal TKey m_Key; internal TValue m_Value;
-        public TKey Key => m_Key;
         public TValue Value => m_Value;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    public partial struct NativeHashSet<T> : IDisposable, IEnumerable<T> where T : struct
-    {
-        internal int m_Id;
-        public NativeHashSet(int initialCapacity, Allocator allocator) { m_Id = NativeTable.Add(new HashSet<T>(Math.Max(initialCapacity, 0)), allocator); }
-        internal readonly HashSet<T> Data => NativeTable.Get<HashSet<T>>(m_Id);
-        public readonly bool IsCreated => m_Id != 0;
-        public readonly bool IsEmpty => Data.Count == 0;
-        public readonly int Count => Data.Count;
-        public readonly bool Add(T item) { var d = Data; lock (d) return d.Add(item); }
-        public readonly bool Remove(T item) { var d = Data; lock (d) return d.Remove(item); }
-        public readonly bool Contains(T item) => Data.Contains(item);
-        public readonly void Clear() => Data.Clear();
-        public readonly NativeArray<T> ToNativeArray(Allocator allocator) { var d = Data; var r = new NativeArray<T>(d.Count, allocator); int i = 0; foreach (var v in d) r[i++] = v; return r; }
-        public void Dispose() { NativeTable.Free(m_Id); this = default; }
-        public readonly IEnumerator<T> GetEnumerator() => new List<T>(Data).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

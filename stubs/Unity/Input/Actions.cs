@@ -131,7 +131,6 @@ namespace UnityEngine.InputSystem
         }
         public bool IsPressed() => m_Enabled && m_Pressed;
         public bool WasPressedThisFrame() => m_Enabled && m_PressedFrame == Time.frameCount;
-        public bool WasReleasedThisFrame() => m_Enabled && m_ReleasedFrame == Time.frameCount;
 
         public readonly partial struct CallbackContext
         {
@@ -139,12 +138,6 @@ namespace UnityEngine.InputSystem
             readonly InputActionPhase m_Phase;
             internal CallbackContext(InputAction action, InputActionPhase phase) { m_Action = action; m_Phase = phase; }
             public InputAction action => m_Action;
-            public InputActionPhase phase => m_Phase;
-            public InputControl control => m_Action?.activeControl;
-            public bool started => m_Phase == InputActionPhase.Started;
-            public bool performed => m_Phase == InputActionPhase.Performed;
-            public bool canceled => m_Phase == InputActionPhase.Canceled;
-            public TValue ReadValue<TValue>() where TValue : struct => m_Action == null ? default : m_Action.ReadValue<TValue>();
             public override string ToString() => $"{{ action={m_Action} phase={m_Phase} }}";
         }
     }
@@ -184,7 +177,6 @@ namespace UnityEngine.InputSystem
     public partial class InputActionAsset : ScriptableObject
     {
         internal readonly List<InputActionMap> m_Maps = new List<InputActionMap>();
-        public IReadOnlyList<InputActionMap> actionMaps => m_Maps;
 
         internal InputActionMap AddActionMap(string name)
         {
@@ -212,7 +204,6 @@ namespace UnityEngine.InputSystem
             return found;
         }
         public void Enable() { foreach (var m in m_Maps) m.Enable(); }
-        public void Disable() { foreach (var m in m_Maps) m.Disable(); }
 
         public static InputActionAsset FromJson(string json)
         {

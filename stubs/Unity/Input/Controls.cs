@@ -53,8 +53,6 @@ namespace UnityEngine.InputSystem
 
     public partial class ButtonControl : AxisControl
     {
-        public bool isPressed => m_Value >= InputSystem.PressPoint;
-        public bool wasPressedThisFrame => m_Value >= InputSystem.PressPoint && m_Prev < InputSystem.PressPoint;
     }
 
     public partial class KeyControl : ButtonControl { }

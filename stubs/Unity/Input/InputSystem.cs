@@ -81,16 +81,6 @@ namespace UnityEngine.InputSystem
             RaiseDeviceChange(device, InputDeviceChange.Added);
         }
 
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (device == null || !s_Devices.Remove(device)) return;
-            device.added = false;
-            if (Keyboard.current == device) Keyboard.current = s_Devices.OfType<Keyboard>().LastOrDefault();
-            if (Mouse.current == device) Mouse.current = s_Devices.OfType<Mouse>().LastOrDefault();
-            if (Pointer.current == device) Pointer.current = s_Devices.OfType<Pointer>().LastOrDefault();
-            RaiseDeviceChange(device, InputDeviceChange.Removed);
-        }
-
         static void RaiseDeviceChange(InputDevice device, InputDeviceChange change)
         {
             if (onDeviceChange == null) return;

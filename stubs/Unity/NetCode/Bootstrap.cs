@@ -28,9 +28,6 @@ namespace Unity.NetCode
         public static World CreateClientWorld(string name)
             => ClientWorld = CreateWorld(name, WorldFlags.GameClient, WorldSystemFilterFlags.ClientSimulation | WorldSystemFilterFlags.Presentation);
 
-        public static World CreateThinClientWorld(string name)
-            => CreateWorld(name, WorldFlags.GameThinClient, WorldSystemFilterFlags.ThinClientSimulation);
-
         static World CreateWorld(string name, WorldFlags flags, WorldSystemFilterFlags filter)
         {
             var world = new World(name, flags);
@@ -46,9 +43,6 @@ namespace Unity.NetCode
     {
         public static bool IsServer(this World world) => (world.Flags & WorldFlags.GameServer) == WorldFlags.GameServer;
         public static bool IsClient(this World world) => (world.Flags & WorldFlags.GameClient) == WorldFlags.GameClient || (world.Flags & WorldFlags.GameThinClient) == WorldFlags.GameThinClient;
-        public static bool IsThinClient(this World world) => (world.Flags & WorldFlags.GameThinClient) == WorldFlags.GameThinClient;
-        public static bool IsServer(this WorldUnmanaged world) => (world.Flags & WorldFlags.GameServer) == WorldFlags.GameServer;
-        public static bool IsClient(this WorldUnmanaged world) => (world.Flags & WorldFlags.GameClient) == WorldFlags.GameClient || (world.Flags & WorldFlags.GameThinClient) == WorldFlags.GameThinClient;
     }
 
 

@@ -19,7 +19,6 @@ namespace Unity.NetCode
         public void Increment() { SerializedData++; if (SerializedData == 0) SerializedData = 1; }
         public void Decrement() { SerializedData--; if (SerializedData == 0) SerializedData = uint.MaxValue; }
         public void Add(uint count) { for (uint i = 0; i < count; i++) Increment(); }
-        public void Subtract(uint count) { for (uint i = 0; i < count; i++) Decrement(); }
         public bool Equals(NetworkTick other) => SerializedData == other.SerializedData;
         public override bool Equals(object obj) => obj is NetworkTick t && Equals(t);
         public override int GetHashCode() => (int)SerializedData;
@@ -32,7 +31,6 @@ namespace Unity.NetCode
     {
         public uint Count;
         public bool IsSet => Count > 0;
-        public void Set() => Count++;
         public static InputEvent Instance => new InputEvent { Count = 1 };
         public override string ToString() => Count.ToString();
     }
@@ -104,7 +102,7 @@ namespace Unity.NetCode
     }
 
     public struct SendRpcCommandRequest : IComponentData { public Entity TargetConnection; }
-    public struct ReceiveRpcCommandRequest : IComponentData { public Entity SourceConnection; public bool IsConsumed; public void Consume() => IsConsumed = true; }
+    public struct ReceiveRpcCommandRequest : IComponentData { public Entity SourceConnection; public bool IsConsumed; }
 
     public struct GhostOwner : IComponentData { public int NetworkId; }
     public struct GhostOwnerIsLocal : IComponentData, IEnableableComponent { }
@@ -159,16 +157,7 @@ namespace Unity.NetCode
         public int Quantization { get; set; } = -1;
         public bool Composite { get; set; }
         public SmoothingAction Smoothing { get; set; }
-        public int SubType { get; set; }
-        public bool SendData { get; set; } = true;
         public float MaxSmoothingDistance { get; set; }
     }
     [AttributeUsage(AttributeTargets.Struct)] public sealed class GhostEnabledBitAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Struct)]
-    public sealed class GhostComponentAttribute : Attribute
-    {
-        public GhostPrefabType PrefabType { get; set; } = GhostPrefabType.All;
-        public GhostSendType SendTypeOptimization { get; set; } = GhostSendType.AllClients;
-        public SendToOwnerType OwnerSendType { get; set; } = SendToOwnerType.All;
-    }
 }

@@ -16,11 +16,7 @@ namespace Unity.NetCode
     public partial class GhostAuthoringComponent : MonoBehaviour
     {
         public GhostMode DefaultGhostMode = GhostMode.Interpolated;
-        public GhostModeMask SupportedGhostModes = GhostModeMask.All;
         public bool HasOwner;
-        public bool SupportAutoCommandTarget = true;
-        public bool TrackInterpolationDelay;
-        public int Importance = 1;
         public string prefabId = "";
 
         internal static ulong PrespawnKeyOf(GameObject go)

@@ -13,18 +13,13 @@ namespace Unity.NetCode
     public interface IGhostSerializer
     {
         int ChangeMaskSizeInBits { get; }
-        bool HasGhostFields { get; }
-        int SizeInSnapshot { get; }
         void CopyToSnapshot(in GhostSerializerState serializerState, IntPtr snapshot, IntPtr component);
         void CopyFromSnapshot(in GhostDeserializerState serializerState, IntPtr component, float snapshotInterpolationFactor, float snapshotInterpolationFactorRaw, IntPtr snapshotBefore, IntPtr snapshotAfter);
         void CalculateChangeMask(IntPtr snapshot, IntPtr baseline, IntPtr changeMaskData, int startOffset);
-        void PredictDelta(IntPtr snapshotData, IntPtr baseline1Data, IntPtr baseline2Data, ref GhostDeltaPredictor predictor);
         void SerializeCombined(IntPtr snapshot, IntPtr baseline, IntPtr changeMaskData, int startOffset, ref DataStreamWriter writer, in StreamCompressionModel compressionModel);
         void SerializeWithPredictedBaseline(IntPtr snapshot, IntPtr baseline0, IntPtr baseline1, IntPtr baseline2, ref GhostDeltaPredictor predictor, IntPtr changeMaskData, int startOffset, ref DataStreamWriter writer, in StreamCompressionModel compressionModel);
         void Serialize(IntPtr snapshot, IntPtr baseline, IntPtr changeMaskData, int startOffset, ref DataStreamWriter writer, in StreamCompressionModel compressionModel);
         void Deserialize(ref DataStreamReader reader, in StreamCompressionModel compressionModel, IntPtr changeMask, int startOffset, IntPtr snapshot, IntPtr baseline);
-        void RestoreFromBackup(IntPtr component, IntPtr backup);
-        void ReportPredictionErrors(IntPtr component, IntPtr backup, IntPtr errorsList, int errorsCount);
     }
 
     public struct SpawnedGhost : IEquatable<SpawnedGhost>
@@ -79,7 +74,6 @@ namespace Unity.NetCode
         internal readonly T Delegate;
         public PortableFunctionPointer(T executeDelegate) { Delegate = executeDelegate; }
         public bool IsCreated => Delegate != null;
-        public T Invoke => Delegate;
     }
 
     public struct RpcSerializerState { public Entity TargetConnection; }

@@ -17,12 +17,7 @@ namespace Unity.Networking.Transport
             set { m_Length = (byte)(value?.Length ?? 0); for (int i = 0; i < m_Length; i++) m_Data[i] = value[i]; }
         }
         public ushort Port { get; set; }
-        public NetworkFamily Family => m_Length == 0 ? NetworkFamily.Invalid : m_Length == 4 ? NetworkFamily.Ipv4 : NetworkFamily.Ipv6;
-        public bool IsValid => m_Length != 0;
         public static NetworkEndpoint AnyIpv4 => FromIp(IPAddress.Any, 0);
-        public static NetworkEndpoint LoopbackIpv4 => FromIp(IPAddress.Loopback, 0);
-        public static NetworkEndpoint AnyIpv6 => FromIp(IPAddress.IPv6Any, 0);
-        public static NetworkEndpoint LoopbackIpv6 => FromIp(IPAddress.IPv6Loopback, 0);
         public NetworkEndpoint WithPort(ushort port) { var e = this; e.Port = port; return e; }
         public string Address => m_Length == 0 ? "invalid" : ToIPEndPoint().ToString();
 
@@ -35,8 +30,6 @@ namespace Unity.Networking.Transport
             endpoint = FromIp(ip, port);
             return true;
         }
-        public static NetworkEndpoint Parse(string address, ushort port, NetworkFamily family = NetworkFamily.Ipv4)
-            => TryParse(address, port, out var e, family) ? e : default;
 
         internal static NetworkEndpoint FromIp(IPAddress ip, ushort port) => new NetworkEndpoint { m_Address = ip.GetAddressBytes(), Port = port };
         internal static NetworkEndpoint FromIPEndPoint(EndPoint ep) => ep is IPEndPoint ip ? FromIp(ip.Address, (ushort)ip.Port) : default;
@@ -45,8 +38,6 @@ namespace Unity.Networking.Transport
         public bool Equals(NetworkEndpoint other) => Port == other.Port && m_Length == other.m_Length && (m_Length == 0 || m_Address.AsSpan().SequenceEqual(other.m_Address));
         public override bool Equals(object obj) => obj is NetworkEndpoint e && Equals(e);
         public override int GetHashCode() => HashCode.Combine(Port, m_Length);
-        public static bool operator ==(NetworkEndpoint a, NetworkEndpoint b) => a.Equals(b);
-        public static bool operator !=(NetworkEndpoint a, NetworkEndpoint b) => !a.Equals(b);
         public override string ToString() => Address;
     }
 }

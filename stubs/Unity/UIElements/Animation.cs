@@ -25,10 +25,6 @@ namespace UnityEngine.UIElements.Experimental
     public interface IValueAnimation
     {
         void Start();
-        void Stop();
-        void Recycle();
-        bool isRunning { get; }
-        int durationMs { get; set; }
     }
 
     internal interface IValueAnimationUpdate { void Tick(float dtMs); }
@@ -40,7 +36,6 @@ namespace UnityEngine.UIElements.Experimental
         public Func<float, float> easingCurve { get; set; } = Easing.OutQuad;
         public bool isRunning { get; private set; }
         public Action onAnimationCompleted { get; set; }
-        public bool autoRecycle { get; set; } = true;
         public Func<T, T, float, T> interpolator { get; set; }
         public Func<VisualElement, T> initialValue { get; set; }
         public Action<VisualElement, T> valueUpdated { get; set; }
@@ -53,7 +48,6 @@ namespace UnityEngine.UIElements.Experimental
 
         public ValueAnimation<T> Ease(Func<float, float> easing) { easingCurve = easing; return this; }
         public ValueAnimation<T> OnCompleted(Action callback) { onAnimationCompleted = callback; return this; }
-        public ValueAnimation<T> KeepAlive() { autoRecycle = false; return this; }
 
         public void Start()
         {
@@ -92,20 +86,14 @@ namespace UnityEngine.UIElements.Experimental
     public static class Easing
     {
         const float HalfPi = MathF.PI / 2;
-        public static float Step(float t) => t < 0.5f ? 0 : 1;
         public static float Linear(float t) => t;
         public static float InSine(float t) => MathF.Sin(HalfPi * (t - 1)) + 1;
         public static float OutSine(float t) => MathF.Sin(t * HalfPi);
         public static float InOutSine(float t) => (MathF.Sin(MathF.PI * (t - 0.5f)) + 1) * 0.5f;
-        public static float InQuad(float t) => t * t;
         public static float OutQuad(float t) => t * (2 - t);
-        public static float InOutQuad(float t) { t *= 2; return t < 1 ? t * t * 0.5f : -0.5f * ((t - 1) * (t - 3) - 1); }
         public static float InCubic(float t) => t * t * t;
         public static float OutCubic(float t) { t -= 1; return t * t * t + 1; }
         public static float InOutCubic(float t) { t *= 2; if (t < 1) return 0.5f * t * t * t; t -= 2; return 0.5f * (t * t * t + 2); }
-        public static float InPower(float t, int power) => MathF.Pow(t, power);
-        public static float OutPower(float t, int power) => 1 - MathF.Pow(1 - t, power);
-        public static float InOutPower(float t, int power) { t *= 2; return t < 1 ? InPower(t, power) * 0.5f : 0.5f + OutPower(t - 1, power) * 0.5f; }
         public static float InBounce(float t) => 1 - OutBounce(1 - t);
         public static float OutBounce(float t)
         {

@@ -21,9 +21,6 @@ namespace UnityEngine.UIElements
         public UxmlAttributeAttribute(string name, params string[] obsoleteNames) { this.name = name; this.obsoleteNames = obsoleteNames; }
     }
 
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-    public class UxmlObjectReferenceAttribute : Attribute { }
-
     public partial class TemplateContainer : VisualElement
     {
         public string templateId { get; }
@@ -48,8 +45,6 @@ namespace UnityEngine.UIElements
                 if (panel != null) SendEvent(ChangeEvent<string>.GetPooled(old, value));
             }
         }
-        public bool enableRichText { get; set; } = true;
-        public bool displayTooltipWhenElided { get; set; }
         string INotifyValueChanged<string>.value { get => text; set => text = value; }
         void INotifyValueChanged<string>.SetValueWithoutNotify(string newValue) => m_Text = newValue ?? string.Empty;
     }

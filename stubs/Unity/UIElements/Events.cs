@@ -17,24 +17,20 @@ namespace UnityEngine.UIElements
     }
 
     public delegate void EventCallback<in TEventType>(TEventType evt);
-    public delegate void EventCallback<in TEventType, in TCallbackArgs>(TEventType evt, TCallbackArgs userArgs);
 
     public interface IEventHandler
     {
-        void SendEvent(EventBase e);
         void HandleEvent(EventBase evt);
-        bool HasTrickleDownHandlers();
-        bool HasBubbleUpHandlers();
     }
 
-    public interface IPointerEvent { int pointerId { get; } int button { get; } Vector3 position { get; } Vector3 localPosition { get; } int clickCount { get; } }
-    public interface IMouseEvent { int button { get; } Vector2 mousePosition { get; } Vector2 localMousePosition { get; } int clickCount { get; } }
-    public interface IKeyboardEvent { char character { get; } string key { get; } }
+    public interface IPointerEvent { Vector3 position { get; } }
+    public interface IMouseEvent { }
+    public interface IKeyboardEvent { string key { get; } }
     public interface INavigationEvent { }
-    public interface IFocusEvent { Focusable relatedTarget { get; } }
+    public interface IFocusEvent { }
     public interface IChangeEvent { }
     public interface IPanelChangedEvent { }
-    public interface ITransitionEvent { StylePropertyNameCollection stylePropertyNames { get; } double elapsedTime { get; } }
+    public interface ITransitionEvent { }
 
     public abstract class EventBase : IDisposable
     {
@@ -65,27 +61,22 @@ namespace UnityEngine.UIElements
             isPropagationStopped = isImmediatePropagationStopped = isDefaultPrevented = false;
             dispatch = false; reachedTarget = false; ignoredByFocus = false;
         }
-        protected void LocalInit() => Init();
 
         public void StopPropagation() => isPropagationStopped = true;
         public void StopImmediatePropagation() { isPropagationStopped = true; isImmediatePropagationStopped = true; }
-        public void PreventDefault() => isDefaultPrevented = true;
         public virtual void Dispose() { }
     }
 
     public abstract class EventBase<T> : EventBase where T : EventBase<T>, new()
     {
         static readonly long s_TypeId = RegisterEventType();
-        public static long TypeId() => s_TypeId;
         public override long eventTypeId => s_TypeId;
         public static T GetPooled() => new T();
-        public static T GetPooled(EventBase systemEvent) => new T();
     }
 
     public sealed class StylePropertyNameCollection : IEnumerable<StylePropertyName>
     {
         internal readonly List<StylePropertyName> list = new List<StylePropertyName>();
-        public bool Contains(StylePropertyName name) => list.Contains(name);
         public IEnumerator<StylePropertyName> GetEnumerator() => list.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
@@ -94,12 +85,9 @@ namespace UnityEngine.UIElements
     {
         readonly string m_Name;
         public StylePropertyName(string name) { m_Name = name; }
-        public static implicit operator StylePropertyName(string name) => new StylePropertyName(name);
         public bool Equals(StylePropertyName o) => m_Name == o.m_Name;
         public override bool Equals(object o) => o is StylePropertyName n && Equals(n);
         public override int GetHashCode() => m_Name?.GetHashCode() ?? 0;
-        public static bool operator ==(StylePropertyName a, StylePropertyName b) => a.Equals(b);
-        public static bool operator !=(StylePropertyName a, StylePropertyName b) => !a.Equals(b);
         public override string ToString() => m_Name;
     }
 
@@ -115,7 +103,6 @@ namespace UnityEngine.UIElements
     {
         public StylePropertyNameCollection stylePropertyNames { get; } = new StylePropertyNameCollection();
         public double elapsedTime { get; internal set; }
-        public bool AffectsProperty(StylePropertyName name) => stylePropertyNames.Contains(name);
     }
     public sealed class TransitionRunEvent : TransitionEventBase<TransitionRunEvent> { }
     public sealed class TransitionStartEvent : TransitionEventBase<TransitionStartEvent> { }
@@ -134,13 +121,11 @@ namespace UnityEngine.UIElements
     public abstract class FocusEventBase<T> : EventBase<T>, IFocusEvent where T : FocusEventBase<T>, new()
     {
         public Focusable relatedTarget { get; internal set; }
-        public FocusChangeDirection direction { get; internal set; }
         public static T GetPooled(IEventHandler target, Focusable relatedTarget)
         {
             var e = GetPooled(); e.target = target; e.relatedTarget = relatedTarget; return e;
         }
     }
-    public class FocusChangeDirection { public static FocusChangeDirection none { get; } = new FocusChangeDirection(); }
     public class FocusEvent : FocusEventBase<FocusEvent> { protected override void Init() { base.Init(); bubbles = false; } }
     public class BlurEvent : FocusEventBase<BlurEvent> { protected override void Init() { base.Init(); bubbles = false; } }
     public class FocusInEvent : FocusEventBase<FocusInEvent> { }

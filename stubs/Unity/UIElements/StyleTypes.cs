@@ -10,15 +10,7 @@ namespace UnityEngine
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
         public Vector2 position => new Vector2(x, y);
-        public Vector2 size => new Vector2(width, height);
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-        public static Rect zero => new Rect(0, 0, 0, 0);
-        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
         public bool Equals(Rect o) => x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height);
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(x, y, width, height);
@@ -78,7 +70,6 @@ namespace UnityEngine.UIElements
         public float z;
         public TransformOrigin(Length x, Length y, float z) { this.x = x; this.y = y; this.z = z; }
         public TransformOrigin(Length x, Length y) : this(x, y, 0) { }
-        public static TransformOrigin Initial() => new TransformOrigin(Length.Percent(50), Length.Percent(50), 0);
         public bool Equals(TransformOrigin o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is TransformOrigin t && Equals(t);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -91,18 +82,7 @@ namespace UnityEngine.UIElements
         public StyleFloat(float v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleFloat(StyleKeyword k) { value = 0; keyword = k; }
         public static implicit operator StyleFloat(float v) => new StyleFloat(v);
-        public static implicit operator StyleFloat(StyleKeyword k) => new StyleFloat(k);
         public override string ToString() => keyword == StyleKeyword.Undefined ? value.ToString(CultureInfo.InvariantCulture) : keyword.ToString();
-    }
-
-    public struct StyleInt
-    {
-        public int value;
-        public StyleKeyword keyword;
-        public StyleInt(int v) { value = v; keyword = StyleKeyword.Undefined; }
-        public StyleInt(StyleKeyword k) { value = 0; keyword = k; }
-        public static implicit operator StyleInt(int v) => new StyleInt(v);
-        public static implicit operator StyleInt(StyleKeyword k) => new StyleInt(k);
     }
 
     public struct StyleLength
@@ -113,8 +93,6 @@ namespace UnityEngine.UIElements
         public StyleLength(float v) : this(new Length(v)) { }
         public StyleLength(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleLength(float v) => new StyleLength(v);
-        public static implicit operator StyleLength(Length v) => new StyleLength(v);
-        public static implicit operator StyleLength(StyleKeyword k) => new StyleLength(k);
     }
 
     public struct StyleEnum<T> where T : struct, IConvertible
@@ -124,7 +102,6 @@ namespace UnityEngine.UIElements
         public StyleEnum(T v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleEnum(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleEnum<T>(T v) => new StyleEnum<T>(v);
-        public static implicit operator StyleEnum<T>(StyleKeyword k) => new StyleEnum<T>(k);
     }
 
     public struct StyleColor
@@ -133,8 +110,6 @@ namespace UnityEngine.UIElements
         public StyleKeyword keyword;
         public StyleColor(Color v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleColor(StyleKeyword k) { value = default; keyword = k; }
-        public static implicit operator StyleColor(Color v) => new StyleColor(v);
-        public static implicit operator StyleColor(StyleKeyword k) => new StyleColor(k);
     }
 
     public struct StyleScale
@@ -144,7 +119,6 @@ namespace UnityEngine.UIElements
         public StyleScale(Scale v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleScale(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleScale(Scale v) => new StyleScale(v);
-        public static implicit operator StyleScale(StyleKeyword k) => new StyleScale(k);
     }
 
     public struct StyleTransformOrigin
@@ -154,7 +128,6 @@ namespace UnityEngine.UIElements
         public StyleTransformOrigin(TransformOrigin v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleTransformOrigin(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleTransformOrigin(TransformOrigin v) => new StyleTransformOrigin(v);
-        public static implicit operator StyleTransformOrigin(StyleKeyword k) => new StyleTransformOrigin(k);
     }
 
     public interface IStyle
@@ -169,7 +142,6 @@ namespace UnityEngine.UIElements
         StyleLength bottom { get; set; }
         StyleLength width { get; set; }
         StyleLength height { get; set; }
-        StyleFloat flexGrow { get; set; }
         StyleColor backgroundColor { get; set; }
         StyleColor color { get; set; }
         StyleScale scale { get; set; }
@@ -186,8 +158,6 @@ namespace UnityEngine.UIElements
         float top { get; }
         float width { get; }
         float height { get; }
-        float flexGrow { get; }
-        Color backgroundColor { get; }
         Color color { get; }
         Scale scale { get; }
     }

@@ -20,8 +20,6 @@ namespace UnityEngine.UIElements
         internal static void StyleVersionChanged() => s_StyleVersion++;
 
         public Rect layout => m_Layout;
-        public Rect contentRect => new Rect(0, 0, m_Layout.width, m_Layout.height);
-        public Rect localBound => m_Layout;
         public Rect worldBound
         {
             get

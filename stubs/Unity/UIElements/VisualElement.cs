@@ -19,20 +19,6 @@ namespace UnityEngine.UIElements
             m_Callbacks.Add(new Entry { type = typeof(TEventType), callback = callback, phase = useTrickleDown, invoke = e => callback((TEventType)e) });
         }
 
-        public void RegisterCallback<TEventType, TUserArgsType>(EventCallback<TEventType, TUserArgsType> callback, TUserArgsType userArgs, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown) where TEventType : EventBase<TEventType>, new()
-        {
-            if (callback == null) throw new ArgumentException("callback parameter is null");
-            m_Callbacks ??= new List<Entry>();
-            m_Callbacks.RemoveAll(c => c.type == typeof(TEventType) && c.phase == useTrickleDown && Equals(c.callback, callback));
-            m_Callbacks.Add(new Entry { type = typeof(TEventType), callback = callback, userArgs = userArgs, phase = useTrickleDown, invoke = e => callback((TEventType)e, userArgs) });
-        }
-
-        public void UnregisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown) where TEventType : EventBase<TEventType>, new()
-            => m_Callbacks?.RemoveAll(c => c.type == typeof(TEventType) && c.phase == useTrickleDown && Equals(c.callback, callback));
-
-        public void UnregisterCallback<TEventType, TUserArgsType>(EventCallback<TEventType, TUserArgsType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown) where TEventType : EventBase<TEventType>, new()
-            => m_Callbacks?.RemoveAll(c => c.type == typeof(TEventType) && c.phase == useTrickleDown && Equals(c.callback, callback));
-
         public virtual void SendEvent(EventBase e) => EventDispatcher.Dispatch(e, this as VisualElement);
         void IEventHandler.HandleEvent(EventBase evt) => HandleEventCallbacks(evt, evt.propagationPhase == PropagationPhase.TrickleDown ? TrickleDown.TrickleDown : TrickleDown.NoTrickleDown);
         public bool HasTrickleDownHandlers() => m_Callbacks?.Any(c => c.phase == TrickleDown.TrickleDown) ?? false;
@@ -89,9 +75,6 @@ namespace UnityEngine.UIElements
 
     public interface IPanel
     {
-        VisualElement visualTree { get; }
-        FocusController focusController { get; }
-        ContextType contextType { get; }
     }
     public enum ContextType { Player, Editor }
 
@@ -179,7 +162,6 @@ namespace UnityEngine.UIElements
             internal Hierarchy(VisualElement owner) { m_Owner = owner; }
             public VisualElement parent => m_Owner.m_Parent;
             public int childCount => m_Owner.m_Children.Count;
-            public VisualElement this[int index] => m_Owner.m_Children[index];
             public void Add(VisualElement child) => Insert(childCount, child);
             public void Insert(int index, VisualElement child)
             {
@@ -214,10 +196,6 @@ namespace UnityEngine.UIElements
                 if (child.m_Panel != null) child.SetPanel(null);
             }
             public void Clear() { while (childCount > 0) RemoveAt(childCount - 1); }
-            public int IndexOf(VisualElement e) => m_Owner.m_Children.IndexOf(e);
-            public VisualElement ElementAt(int index) => this[index];
-            public IEnumerable<VisualElement> Children() => m_Owner.m_Children.ToArray();
-            public void Sort(Comparison<VisualElement> comp) => m_Owner.m_Children.Sort(comp);
         }
 
         public void Add(VisualElement child)
@@ -235,27 +213,13 @@ namespace UnityEngine.UIElements
             var c = contentContainer;
             if (c == this) hierarchy.Remove(element); else c?.Remove(element);
         }
-        public void RemoveAt(int index)
-        {
-            var c = contentContainer;
-            if (c == this) hierarchy.RemoveAt(index); else c?.RemoveAt(index);
-        }
         public void Clear()
         {
             var c = contentContainer;
             if (c == this) hierarchy.Clear(); else c?.Clear();
         }
-        public int childCount => contentContainer == this ? m_Children.Count : contentContainer?.childCount ?? 0;
-        public VisualElement this[int key] => contentContainer == this ? m_Children[key] : contentContainer[key];
-        public VisualElement ElementAt(int index) => this[index];
-        public int IndexOf(VisualElement element) => contentContainer == this ? m_Children.IndexOf(element) : contentContainer?.IndexOf(element) ?? -1;
-        public IEnumerable<VisualElement> Children() => contentContainer == this ? m_Children.ToArray() : contentContainer?.Children() ?? Array.Empty<VisualElement>();
         public bool Contains(VisualElement child) { for (var e = child; e != null; e = e.m_Parent) if (e.m_Parent == this) return true; return false; }
         public void RemoveFromHierarchy() { if (m_Parent != null) m_Parent.hierarchy.Remove(this); }
-        public void BringToFront() { if (m_Parent != null) m_Parent.hierarchy.Add(this); }
-        public void SendToBack() { if (m_Parent != null) m_Parent.hierarchy.Insert(0, this); }
-        public VisualElement GetFirstAncestorOfType<T>() where T : class => FindAncestor<T>() as VisualElement;
-        internal object FindAncestor<T>() where T : class { for (var e = m_Parent; e != null; e = e.m_Parent) if (e is T) return e; return null; }
         internal List<VisualElement> HierarchyChildren => m_Children;
 
         internal void SetPanel(Panel p)
@@ -277,14 +241,8 @@ namespace UnityEngine.UIElements
             m_Classes.Add(className); StyleVersionChanged();
         }
         public void RemoveFromClassList(string className) { if (m_Classes.Remove(className)) StyleVersionChanged(); }
-        public void ToggleInClassList(string className) { if (ClassListContains(className)) RemoveFromClassList(className); else AddToClassList(className); }
         public void EnableInClassList(string className, bool enable) { if (enable) AddToClassList(className); else RemoveFromClassList(className); }
         public bool ClassListContains(string className) => m_Classes.Contains(className);
-        public IEnumerable<string> GetClasses() => m_Classes.ToArray();
-        public void ClearClassList() { if (m_Classes.Count > 0) { m_Classes.Clear(); StyleVersionChanged(); } }
-
-        // ---- enabled / visible ----
-        public bool enabledSelf => m_EnabledSelf;
         public bool enabledInHierarchy { get { for (var e = this; e != null; e = e.m_Parent) if (!e.m_EnabledSelf) return false; return true; } }
         public void SetEnabled(bool value)
         {
@@ -313,11 +271,6 @@ namespace UnityEngine.UIElements
         readonly VisualElement m_Element;
         internal VisualElementStyleSheetSet(VisualElement e) { m_Element = e; }
         public void Add(StyleSheet sheet) { if (sheet == null) throw new ArgumentNullException(nameof(sheet)); if (!m_Element.m_StyleSheets.Contains(sheet)) { m_Element.m_StyleSheets.Add(sheet); VisualElement.StyleVersionChanged(); } }
-        public bool Remove(StyleSheet sheet) { var r = m_Element.m_StyleSheets.Remove(sheet); VisualElement.StyleVersionChanged(); return r; }
-        public void Clear() { m_Element.m_StyleSheets.Clear(); VisualElement.StyleVersionChanged(); }
-        public bool Contains(StyleSheet sheet) => m_Element.m_StyleSheets.Contains(sheet);
-        public int count => m_Element.m_StyleSheets.Count;
-        public StyleSheet this[int index] => m_Element.m_StyleSheets[index];
     }
 
     public struct UQueryBuilder<T> where T : VisualElement
@@ -325,10 +278,6 @@ namespace UnityEngine.UIElements
         readonly List<T> m_Results;
         internal UQueryBuilder(List<T> results) { m_Results = results; }
         public List<T> ToList() => new List<T>(m_Results);
-        public T First() => m_Results.Count > 0 ? m_Results[0] : null;
-        public T Last() => m_Results.Count > 0 ? m_Results[^1] : null;
-        public void ForEach(Action<T> action) { foreach (var e in m_Results) action(e); }
-        public T AtIndex(int index) => index >= 0 && index < m_Results.Count ? m_Results[index] : null;
     }
 
     public static class UQueryExtensions
@@ -344,36 +293,15 @@ namespace UnityEngine.UIElements
             if (e == null) throw new ArgumentNullException(nameof(e));
             var l = new List<T>(); Collect(e, name, className, l, true); return l.Count > 0 ? l[0] : null;
         }
-        public static VisualElement Q(this VisualElement e, string name = null, string className = null) => Q<VisualElement>(e, name, className);
-        public static T Q<T>(this VisualElement e, string name, params string[] classes) where T : VisualElement
-        {
-            var l = new List<T>(); Collect(e, name, null, l, false);
-            return l.FirstOrDefault(x => classes.All(x.ClassListContains));
-        }
         public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement
         {
             var l = new List<T>(); Collect(e, name, className, l, false); return new UQueryBuilder<T>(l);
         }
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, string className = null) => Query<VisualElement>(e, name, className);
     }
 
     public interface INotifyValueChanged<T>
     {
         T value { get; set; }
         void SetValueWithoutNotify(T newValue);
-    }
-
-    public static class INotifyValueChangedExtensions
-    {
-        public static bool RegisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            if (control is CallbackEventHandler h) { h.RegisterCallback(callback); return true; }
-            return false;
-        }
-        public static bool UnregisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            if (control is CallbackEventHandler h) { h.UnregisterCallback(callback); return true; }
-            return false;
-        }
     }
 }

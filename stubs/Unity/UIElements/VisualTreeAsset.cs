@@ -49,20 +49,12 @@ namespace UnityEngine.UIElements
             CloneTree(tc);
             return tc;
         }
-        public TemplateContainer CloneTree() => Instantiate();
 
         public void CloneTree(VisualElement target)
         {
             if (target == null) throw new ArgumentNullException(nameof(target));
             var templates = new Dictionary<string, VisualTreeAsset>();
             foreach (var x in m_Root.Elements()) Build(x, target, templates);
-        }
-
-        public void CloneTree(VisualElement target, out int firstElementIndex, out int elementAddedCount)
-        {
-            firstElementIndex = target.childCount;
-            CloneTree(target);
-            elementAddedCount = target.childCount - firstElementIndex;
         }
 
         void Build(XElement x, VisualElement parent, Dictionary<string, VisualTreeAsset> templates)

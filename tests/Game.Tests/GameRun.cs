@@ -51,6 +51,25 @@ namespace Game.Tests
             }
         }
 
+        // A loopback port nobody listens on right now.
+        public static ushort FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = (ushort)((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        // Steps frames until the operation ends, and rethrows its failure.
+        public void Complete(Awaitable operation, string what, double seconds = 15)
+        {
+            var done = false;
+            operation.GetAwaiter().OnCompleted(() => done = true);
+            Until(() => done, what, seconds);
+            operation.GetAwaiter().GetResult();
+        }
+
         public void Dispose()
         {
             PlayerLoop.Shutdown();

@@ -228,7 +228,7 @@ namespace Unity.NetCode
                 var request = em.GetComponentData<NetworkStreamRequestListen>(e);
                 em.RemoveComponent<NetworkStreamRequestListen>(e);
                 var error = IsServer ? Driver.Listen(request.Endpoint) : "only a server world can listen";
-                if (error != null) Debug.LogWarning($"Listening on {request.Endpoint}:{request.Endpoint.Port} failed: {error}");
+                if (error != null) Debug.LogWarning($"Listening on {request.Endpoint} failed: {error}");
                 if (!em.HasComponent<NetworkStreamRequestListenResult>(e)) em.AddComponent<NetworkStreamRequestListenResult>(e);
                 em.SetComponentData(e, new NetworkStreamRequestListenResult { Endpoint = request.Endpoint, RequestState = error == null ? NetworkStreamRequestListenResult.State.Completed : NetworkStreamRequestListenResult.State.Failed });
             }
@@ -292,7 +292,6 @@ namespace Unity.NetCode
                 foreach (var e in Entities(type, typeof(SendRpcCommandRequest)))
                 {
                     var target = em.GetComponentData<SendRpcCommandRequest>(e).TargetConnection;
-                    bool approvalRpc = typeof(IApprovalRpcCommand).IsAssignableFrom(type);
                     var targets = Driver.Connections.Where(c => !c.Closed && (target == Entity.Null || c.Entity == target)).ToList();
                     if (!IsServer && targets.Any(c => c.State is ConnectionState.State.Connecting or ConnectionState.State.Handshake)) continue;
                     var msg = new byte[9 + ops.Size];
@@ -302,7 +301,7 @@ namespace Unity.NetCode
                     fixed (byte* p = data) ops.Read(em, e, p);
                     Array.Copy(data, 0, msg, 9, ops.Size);
                     foreach (var c in targets)
-                        if (c.State == ConnectionState.State.Connected || (c.State == ConnectionState.State.Approval && (approvalRpc || IsServer)))
+                        if (c.State is ConnectionState.State.Connected or ConnectionState.State.Approval) // the receiver enforces the approval rule
                             Driver.Send(c, msg);
                     em.DestroyEntity(e);
                 }

@@ -1,4 +1,6 @@
 using System.Globalization;
+using System.Reflection;
+using Game.Modules.Core.ErrorHandling;
 using System.Linq;
 using System.Threading;
 using Example;
@@ -97,6 +99,22 @@ namespace Game.Tests
             Assert.Equal(1f, state.Progress);
             Assert.Equal(em.GetComponentData<LocalTransform>(paintables[0]).Position, state.Origin);
             Assert.Equal(0.2158f, em.GetComponentData<MaterialPropertyPaintColor>(paintables[0]).Value.x, 3);
+        }
+
+        [Fact]
+        public void AFatalErrorAfterTheFirstReturnsAndStartUpReArmsTheHandler()
+        {
+            // The first call ends the process (FailFast), so only the later calls are run here.
+            var triggered = typeof(FatalErrorHandler).GetField("_triggered", BindingFlags.Static | BindingFlags.NonPublic);
+            using (var game = new GameRun(() => { }))
+            {
+                triggered.SetValue(null, 1);
+                FatalErrorHandler.Handle(new System.InvalidOperationException("second failure"));
+                Assert.DoesNotContain("second failure", game.Log);
+            }
+
+            using (new GameRun(() => { }))
+                Assert.Equal(0, triggered.GetValue(null));
         }
     }
 }

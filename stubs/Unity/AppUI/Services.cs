@@ -53,7 +53,6 @@ namespace Unity.AppUI.MVVM
     public partial class ServiceCollection : IServiceCollection
     {
         readonly List<ServiceDescriptor> _items = new List<ServiceDescriptor>();
-        public int Count { get { lock (_items) return _items.Count; } }
         public void Add(ServiceDescriptor descriptor) { lock (_items) _items.Add(descriptor ?? throw new ArgumentNullException(nameof(descriptor))); }
         internal ServiceDescriptor[] Snapshot() { lock (_items) return _items.ToArray(); }
         public IEnumerator<ServiceDescriptor> GetEnumerator() => ((IEnumerable<ServiceDescriptor>)Snapshot()).GetEnumerator();

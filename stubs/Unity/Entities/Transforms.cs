@@ -29,7 +29,6 @@ namespace Unity.Transforms
 
     public struct Parent : IComponentData { public Entity Value; }
     public struct PostTransformMatrix : IComponentData { public float4x4 Value; }
-    public struct Static : IComponentData { }
 
     [UpdateInGroup(typeof(SimulationSystemGroup), OrderLast = true)]
     [UpdateBefore(typeof(EndSimulationEntityCommandBufferSystem))]

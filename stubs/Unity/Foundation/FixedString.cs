@@ -63,9 +63,6 @@ namespace Unity.Collections
         internal fixed byte bytes[30];
         public FixedString32Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString32Bytes(string s) => new FixedString32Bytes(s);
-        public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
-        public int Capacity { readonly get => 29; set { if (value > 29) throw new ArgumentOutOfRangeException(nameof(value)); } }
-        public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
@@ -83,9 +80,6 @@ namespace Unity.Collections
         internal fixed byte bytes[62];
         public FixedString64Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString64Bytes(string s) => new FixedString64Bytes(s);
-        public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
-        public int Capacity { readonly get => 61; set { if (value > 61) throw new ArgumentOutOfRangeException(nameof(value)); } }
-        public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
@@ -103,9 +97,6 @@ namespace Unity.Collections
         internal fixed byte bytes[126];
         public FixedString128Bytes(string source) { this = default; FixedStringUtil.Init(ref this, source); }
         public static implicit operator FixedString128Bytes(string s) => new FixedString128Bytes(s);
-        public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
-        public int Capacity { readonly get => 125; set { if (value > 125) throw new ArgumentOutOfRangeException(nameof(value)); } }
-        public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }
@@ -125,9 +116,6 @@ namespace Unity.Collections
         public static implicit operator FixedString512Bytes(string s) => new FixedString512Bytes(s);
         public FormatError Append(string s) => FixedStringUtil.Append(ref this, Encoding.UTF8.GetBytes(s ?? ""));
         public FormatError Append<T2>(in T2 other) where T2 : struct, IUTF8Bytes { var o = other; return FixedStringUtil.Append(ref this, FixedStringUtil.Bytes(ref o)); }
-        public int Length { readonly get => utf8LengthInBytes; set => FixedStringUtil.SetLen(ref this, value); }
-        public int Capacity { readonly get => 509; set { if (value > 509) throw new ArgumentOutOfRangeException(nameof(value)); } }
-        public readonly bool IsEmpty => utf8LengthInBytes == 0;
         public readonly string Value => ToString();
         internal readonly ReadOnlySpan<byte> Span { get { var c = this; return FixedStringUtil.Bytes(ref c).ToArray(); } }
         public override readonly string ToString() { var c = this; return FixedStringUtil.ToString(ref c); }

@@ -149,7 +149,6 @@ namespace Unity.NetCode
     [Flags] public enum SendToOwnerType { None = 0, SendToOwner = 1, SendToNonOwner = 2, All = 3 }
     public enum SmoothingAction { Clamp = 0, Interpolate = 1, InterpolateAndExtrapolate = 3 }
     public enum GhostMode { Interpolated, Predicted, OwnerPredicted }
-    public enum GhostModeMask { Interpolated = 1, Predicted = 2, All = 3 }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class GhostFieldAttribute : Attribute

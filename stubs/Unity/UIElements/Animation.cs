@@ -65,8 +65,6 @@ namespace UnityEngine.UIElements.Experimental
             onAnimationCompleted?.Invoke();
         }
 
-        public void Recycle() { }
-
         void Apply(float t)
         {
             var eased = easingCurve != null ? easingCurve(t) : t;

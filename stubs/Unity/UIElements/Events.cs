@@ -137,7 +137,6 @@ namespace UnityEngine.UIElements
 
     public abstract class PointerEventBase<T> : EventBase<T>, IPointerEvent where T : PointerEventBase<T>, new()
     {
-        public int pointerId { get; set; }
         public int button { get; set; }
         public Vector3 position { get; set; }
         public Vector3 localPosition { get; set; }

@@ -176,7 +176,6 @@ namespace UnityEngine.UIElements
         T V<T>(string p) => values.TryGetValue(p, out var v) && v is T t ? t : default;
 
         public StyleFloat opacity { get => new StyleFloat(V<float>("opacity")) { keyword = K("opacity") }; set => Set("opacity", value.keyword, value.value); }
-        public StyleFloat flexGrow { get => new StyleFloat(V<float>("flex-grow")) { keyword = K("flex-grow") }; set => Set("flex-grow", value.keyword, value.value); }
         public StyleEnum<DisplayStyle> display { get => new StyleEnum<DisplayStyle>(V<DisplayStyle>("display")) { keyword = K("display") }; set => Set("display", value.keyword, value.value); }
         public StyleEnum<Visibility> visibility { get => new StyleEnum<Visibility>(V<Visibility>("visibility")) { keyword = K("visibility") }; set => Set("visibility", value.keyword, value.value); }
         public StyleEnum<Position> position { get => new StyleEnum<Position>(V<Position>("position")) { keyword = K("position") }; set => Set("position", value.keyword, value.value); }
@@ -205,8 +204,6 @@ namespace UnityEngine.UIElements
         public float top => m_Owner.layout.y;
         public float width => m_Owner.layout.width;
         public float height => m_Owner.layout.height;
-        public float flexGrow => m_Owner.Computed("flex-grow", 0f);
-        public Color backgroundColor => m_Owner.Computed("background-color", new Color(0, 0, 0, 0));
         public Color color => m_Owner.ResolvedColor();
         public Scale scale => m_Owner.Computed("scale", Scale.None());
     }

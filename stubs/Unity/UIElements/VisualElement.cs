@@ -21,8 +21,6 @@ namespace UnityEngine.UIElements
 
         public virtual void SendEvent(EventBase e) => EventDispatcher.Dispatch(e, this as VisualElement);
         void IEventHandler.HandleEvent(EventBase evt) => HandleEventCallbacks(evt, evt.propagationPhase == PropagationPhase.TrickleDown ? TrickleDown.TrickleDown : TrickleDown.NoTrickleDown);
-        public bool HasTrickleDownHandlers() => m_Callbacks?.Any(c => c.phase == TrickleDown.TrickleDown) ?? false;
-        public bool HasBubbleUpHandlers() => m_Callbacks?.Any(c => c.phase == TrickleDown.NoTrickleDown) ?? false;
 
         internal void HandleEventCallbacks(EventBase evt, TrickleDown phase)
         {
@@ -76,13 +74,11 @@ namespace UnityEngine.UIElements
     public interface IPanel
     {
     }
-    public enum ContextType { Player, Editor }
 
     sealed class Panel : IPanel
     {
         public VisualElement visualTree { get; }
         public FocusController focusController { get; }
-        public ContextType contextType => ContextType.Player;
         internal Panel()
         {
             focusController = new FocusController(this);

@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         static ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
         static Thread s_StdinThread;
-        static volatile bool s_StdinClosed;
         static int s_WaitFrames;
 
         static void StartConsole()
@@ -29,7 +28,6 @@ namespace UnityEngine
                     while ((line = Console.In.ReadLine()) != null) s_Commands.Enqueue(line);
                 }
                 catch (Exception) { }
-                s_StdinClosed = true;
             }) { IsBackground = true, Name = "Console input" };
             s_StdinThread.Start();
         }

@@ -26,7 +26,6 @@ namespace Unity.Entities
     public interface IComponentData : IQueryTypeParameter { }
     public interface IBufferElementData { }
     public interface IEnableableComponent { }
-    public interface ISharedComponentData { }
     public interface ICustomBootstrap { bool Initialize(string defaultWorldName); }
 
     public struct Prefab : IComponentData { }
@@ -137,8 +136,6 @@ namespace Unity.Entities
 
     public static unsafe partial class TypeManager
     {
-        public enum TypeCategory { ComponentData, BufferData, ISharedComponentData, EntityData, UnityEngineObject }
-
         internal sealed class Info
         {
             public int Index;
@@ -146,7 +143,6 @@ namespace Unity.Entities
             public int Size, ElementSize, BufferCapacity;
             public bool IsZeroSized, IsBuffer, IsEnableable, IsManaged, HasEntityFields;
             public ulong StableHash;
-            public TypeCategory Category;
             public Func<IntPtr, object> Box;
             public Action<object, IntPtr> Write;
             public Func<object, object> Clone;
@@ -203,7 +199,6 @@ namespace Unity.Entities
             var info = new Info { Index = s_Infos.Count, Type = type };
             info.IsBuffer = typeof(IBufferElementData).IsAssignableFrom(type);
             info.IsEnableable = typeof(IEnableableComponent).IsAssignableFrom(type);
-            info.Category = info.IsBuffer ? TypeCategory.BufferData : typeof(ISharedComponentData).IsAssignableFrom(type) ? TypeCategory.ISharedComponentData : TypeCategory.ComponentData;
             info.IsManaged = !type.IsValueType || (bool)typeof(RuntimeHelpers).GetMethod(nameof(RuntimeHelpers.IsReferenceOrContainsReferences)).MakeGenericMethod(type).Invoke(null, null);
             var fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             info.IsZeroSized = type.IsValueType && !info.IsBuffer && fields.Length == 0;

@@ -45,7 +45,7 @@ namespace Unity.Scenes
             Unloaded, Unloading, LoadingSceneHeader, LoadedSceneHeader, LoadingSectionEntities, LoadedSectionEntities,
             LoadedSuccessfully, LoadedWithSectionErrors, FailedLoadingSceneHeader,
         }
-        public struct LoadParameters { public SceneLoadFlags Flags; public bool AutoLoad; public int Priority; }
+        public struct LoadParameters { public SceneLoadFlags Flags; }
 
         internal static event Action<World, Scene, List<Entity>> Baked;
 

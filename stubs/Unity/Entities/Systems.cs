@@ -12,13 +12,11 @@ namespace Unity.Entities
     public partial class World : IDisposable
     {
         static readonly List<World> s_All = new List<World>();
-        static ulong s_NextSequence = 1;
         public static IReadOnlyList<World> All => s_All;
         public static World DefaultGameObjectInjectionWorld { get; set; }
 
         public string Name { get; }
         public WorldFlags Flags { get; }
-        public ulong SequenceNumber { get; }
         public bool IsCreated { get; private set; }
         public EntityManager EntityManager { get; }
         public WorldUnmanaged Unmanaged => new WorldUnmanaged(this);
@@ -31,7 +29,7 @@ namespace Unity.Entities
 
         public World(string name, WorldFlags flags = WorldFlags.Simulation)
         {
-            Name = name; Flags = flags; SequenceNumber = s_NextSequence++;
+            Name = name; Flags = flags;
             EntityManager = new EntityManager(this);
             IsCreated = true;
             s_All.Add(this);
@@ -152,7 +150,6 @@ namespace Unity.Entities
         internal readonly ComponentSystemBase m_System;
         internal readonly List<EntityQuery> m_Queries = new List<EntityQuery>();
         internal readonly List<EntityQuery> m_Required = new List<EntityQuery>();
-        internal readonly List<EntityQuery[]> m_RequiredAny = new List<EntityQuery[]>();
         internal SystemState(World world, ComponentSystemBase system) { m_World = world; m_System = system; }
 
         public World World => m_World;
@@ -176,8 +173,7 @@ namespace Unity.Entities
         public bool ShouldRunSystem()
         {
             foreach (var q in m_Required) if (q.IsEmptyIgnoreFilter) return false;
-            foreach (var any in m_RequiredAny) if (any.All(q => q.IsEmptyIgnoreFilter)) return false;
-            if (m_Required.Count == 0 && m_RequiredAny.Count == 0 && m_System.m_RequireMatching && m_Queries.Count > 0)
+            if (m_Required.Count == 0 && m_System.m_RequireMatching && m_Queries.Count > 0)
                 return m_Queries.Any(q => !q.IsEmptyIgnoreFilter);
             return true;
         }
@@ -328,7 +324,6 @@ namespace Unity.Entities
         internal readonly List<ComponentSystemBase> m_Children = new List<ComponentSystemBase>();
         bool m_Dirty;
         public IRateManager RateManager { get; set; }
-        public bool EnableSystemSorting { get; set; } = true;
 
         public void AddSystemToUpdateList(ComponentSystemBase system) { if (system != null && !m_Children.Contains(system)) { m_Children.Add(system); m_Dirty = true; } }
         public void RemoveSystemFromUpdateList(ComponentSystemBase system) { if (m_Children.Remove(system)) m_Dirty = true; }
@@ -352,7 +347,6 @@ namespace Unity.Entities
         public void SortSystems()
         {
             m_Dirty = false;
-            if (!EnableSystemSorting) return;
             int Band(ComponentSystemBase s)
             {
                 foreach (var a in s.m_Type.GetCustomAttributes<UpdateInGroupAttribute>(true))

@@ -9,10 +9,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4 }
@@ -33,16 +31,7 @@ namespace UnityEngine.Scripting
 
 namespace UnityEngine.Scripting.APIUpdating
 {
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Delegate)]
-    public class MovedFromAttribute : Attribute
-    {
-        public MovedFromAttribute(bool autoUpdateAPI, string sourceNamespace = null, string sourceAssembly = null, string sourceClassName = null) { AutoUpdateAPI = autoUpdateAPI; SourceNamespace = sourceNamespace; SourceAssembly = sourceAssembly; SourceClassName = sourceClassName; }
-        public MovedFromAttribute(string sourceNamespace) : this(false, sourceNamespace) { }
-        public bool AutoUpdateAPI { get; }
-        public string SourceNamespace { get; }
-        public string SourceAssembly { get; }
-        public string SourceClassName { get; }
-    }
+    public class MovedFromAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization

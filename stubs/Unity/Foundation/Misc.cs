@@ -1,28 +1,13 @@
-// Stand-in for Unity.Profiling, Unity.Properties attributes, Unity.Core.TimeData and AOT.MonoPInvokeCallback.
+// Stand-in for Unity.Profiling markers, Unity.Properties attributes, Unity.Core.TimeData and AOT.MonoPInvokeCallback.
 using System;
 
 namespace Unity.Profiling
 {
-    public readonly partial struct ProfilerCategory
-    {
-        readonly ushort m_Id;
-        public ProfilerCategory(string name) { m_Id = 0; Name = name; }
-        public string Name { get; }
-        public static ProfilerCategory Render => new ProfilerCategory("Render");
-        public static ProfilerCategory Scripts => new ProfilerCategory("Scripts");
-        public static ProfilerCategory Memory => new ProfilerCategory("Memory");
-        public static ProfilerCategory Physics => new ProfilerCategory("Physics");
-        public static ProfilerCategory Network => new ProfilerCategory("Network");
-        public static ProfilerCategory Loading => new ProfilerCategory("Loading");
-        public static ProfilerCategory Internal => new ProfilerCategory("Internal");
-    }
-
     // No profiler runs here: markers keep their name and nothing else.
     public readonly partial struct ProfilerMarker
     {
         readonly string m_Name;
         public ProfilerMarker(string name) { m_Name = name; }
-        public ProfilerMarker(ProfilerCategory category, string name) { m_Name = name; }
         public void Begin() { }
         public void End() { }
     }

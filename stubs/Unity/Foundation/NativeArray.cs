@@ -1,4 +1,4 @@
-// Stand-in for Unity.Collections: allocators, container attributes, NativeArray, NativeList, NativeReference, NativeQueue.
+// Stand-in for Unity.Collections: allocators, container attributes, NativeArray, NativeQueue.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -63,7 +63,6 @@ namespace Unity.Collections
         internal void* m_Buffer;
         internal int m_Length;
         internal int m_Id;
-        internal int m_Offset;
         internal Allocator m_AllocatorLabel;
 
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory)
@@ -82,7 +81,7 @@ namespace Unity.Collections
 
         public readonly int Length => m_Length;
         public readonly bool IsCreated => m_Buffer != null || m_Id != 0;
-        internal readonly T[] Managed => NativeTable.Get<object>(m_Id) switch { T[] a => a, NativeListData<T> l => l.Items, var o => throw new InvalidCastException(o.GetType().Name) };
+        internal readonly T[] Managed => NativeTable.Get<T[]>(m_Id);
 
         public T this[int index]
         {
@@ -93,7 +92,7 @@ namespace Unity.Collections
         {
             if ((uint)index >= (uint)m_Length) throw new IndexOutOfRangeException($"Index {index} is out of range of '{m_Length}' Length.");
             if (m_Buffer != null) return ref Unsafe.Add(ref Unsafe.AsRef<T>(m_Buffer), index);
-            return ref Managed[m_Offset + index];
+            return ref Managed[index];
         }
         public void Dispose()
         {
@@ -125,15 +124,9 @@ namespace Unity.Collections
             object IEnumerator.Current => Current;
             public void Dispose() { }
         }
-        public readonly bool Equals(NativeArray<T> o) => m_Buffer == o.m_Buffer && m_Id == o.m_Id && m_Length == o.m_Length && m_Offset == o.m_Offset;
+        public readonly bool Equals(NativeArray<T> o) => m_Buffer == o.m_Buffer && m_Id == o.m_Id && m_Length == o.m_Length;
         public override readonly bool Equals(object o) => o is NativeArray<T> a && Equals(a);
-        public override readonly int GetHashCode() => HashCode.Combine((IntPtr)m_Buffer, m_Id, m_Length, m_Offset);
-    }
-
-    internal sealed class NativeListData<T>
-    {
-        public T[] Items;
-        public NativeListData(int capacity) { Items = NativeTable.NewArray<T>(capacity); }
+        public override readonly int GetHashCode() => HashCode.Combine((IntPtr)m_Buffer, m_Id, m_Length);
     }
 
     [StructLayout(LayoutKind.Sequential)]

@@ -1,4 +1,4 @@
-// Stand-in for Unity.Collections hash maps: NativeHashMap, NativeParallelHashMap, NativeParallelMultiHashMap, NativeHashSet.
+// Stand-in for Unity.Collections hash maps: NativeHashMap, NativeParallelHashMap, NativeParallelMultiHashMap.
 using System;
 using System.Collections;
 using System.Collections.Generic;

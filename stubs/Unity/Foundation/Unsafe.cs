@@ -1,4 +1,4 @@
-// Stand-in for Unity.Collections.LowLevel.Unsafe: UnsafeUtility, UnsafeList, NativeArray/NativeList pointer access.
+// Stand-in for Unity.Collections.LowLevel.Unsafe: UnsafeUtility.
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;

@@ -38,27 +38,15 @@ namespace UnityEngine.InputSystem
             set { s_ProjectActions = value; s_ProjectActionsLoaded = true; }
         }
 
+        // The project's actions file is copied beside the program (the engine keeps it in the project settings).
         internal static string FindProjectActionsFile()
         {
-            static string Pick(IEnumerable<string> files) => files.OrderBy(f => Path.GetFileName(f) == "InputSystem_Actions.inputactions" ? 0 : 1).ThenBy(f => f.Length).FirstOrDefault();
-            var baseDir = AppContext.BaseDirectory;
             try
             {
-                var found = Pick(Directory.EnumerateFiles(baseDir, "*.inputactions", SearchOption.AllDirectories));
-                if (found != null) return found;
+                return Directory.EnumerateFiles(AppContext.BaseDirectory, "*.inputactions", SearchOption.AllDirectories)
+                    .OrderBy(f => Path.GetFileName(f) == "InputSystem_Actions.inputactions" ? 0 : 1).ThenBy(f => f.Length).FirstOrDefault();
             }
-            catch (Exception) { }
-            foreach (var start in new[] { baseDir, Directory.GetCurrentDirectory() })
-                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    var inputDir = Path.Combine(dir.FullName, "src", "Game", "Modules", "Input");
-                    if (Directory.Exists(inputDir))
-                    {
-                        var found = Pick(Directory.EnumerateFiles(inputDir, "*.inputactions"));
-                        if (found != null) return found;
-                    }
-                }
-            return null;
+            catch (Exception) { return null; }
         }
 
         static bool s_DevicesCreated;

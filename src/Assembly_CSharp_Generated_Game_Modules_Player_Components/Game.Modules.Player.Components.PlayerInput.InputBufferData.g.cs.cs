@@ -262,7 +262,7 @@ namespace Assembly_CSharp_Generated_Game_Modules_Player_Components
             var dataJob = new CompareJob()
             {
                 inputTypeHandle = m_Assembly_CSharp_Generated_Game_Modules_Player_Components_PlayerInputPlayerInputInputBufferDataHandle,
-                map = m_TickMapQuery.GetSingletonRW<UniqueInputTickMap>().ValueRW.Value,
+                map = m_TickMapQuery.GetSingletonRW<UniqueInputTickMap>().ValueRW.Value.AsParallelWriter(),
             };
             // Scheduled in parallel across chunks, so the map is written through its
             // ParallelWriter.

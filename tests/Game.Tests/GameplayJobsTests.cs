@@ -60,9 +60,11 @@ namespace Game.Tests
             float3 Position(World w, Entity e) => Get<LocalTransform>(w, e).Position;
 
             game.Do("key w down");
-            game.Until(() => Position(server, player).z > 2, "the server's player flying forward");
+            var maxSpeed = Get<FreeFlyProperties>(server, player).MaxSpeed;
+            // Friction holds the top speed a little under MaxSpeed, not at a fraction of it.
+            game.Until(() => Position(server, player).z > 2 && Get<FreeFlyState>(server, player).Velocity.z > maxSpeed * 0.9f, "the server's player flying forward near its top speed");
             var velocity = Get<FreeFlyState>(server, player).Velocity;
-            Assert.True(velocity.z > 0 && velocity.x == 0 && velocity.y == 0 && velocity.z <= Get<FreeFlyProperties>(server, player).MaxSpeed, $"{velocity}");
+            Assert.True(velocity.x == 0 && velocity.y == 0 && velocity.z <= maxSpeed, $"{velocity}");
             game.Do("key w up");
             game.Do("mouse 200 0");
             game.Until(() => math.rotate(Get<LocalTransform>(server, player).Rotation, math.forward()).x > 0.01f, "the server's player turning right");
@@ -135,7 +137,7 @@ namespace Game.Tests
 
         static State StateOf(World w) => w.EntityManager.CreateEntityQuery(typeof(ConnectionState)).GetSingleton<ConnectionState>().CurrentState;
 
-        static void Rejected(GameRun game, ushort port, string warning, Action<World> act)
+        static void Rejected(GameRun game, ushort port, string warning, NetworkStreamDisconnectReason reason, Action<World> act)
         {
             var client = ClientServerBootstrap.CreateClientWorld("RulesClient");
             try
@@ -147,6 +149,7 @@ namespace Game.Tests
                 act(client);
                 game.Until(() => StateOf(client) == State.Disconnected, $"the rejection ({warning})");
                 Assert.Contains(warning, game.Log);
+                Assert.Equal(reason, client.EntityManager.CreateEntityQuery(typeof(ConnectionState)).GetSingleton<ConnectionState>().DisconnectReason);
                 game.Until(() => All(Named("ServerWorld"), typeof(NetworkStreamConnection)).Length == 1, "the server closing the connection");
             }
             finally { client.Dispose(); }
@@ -164,9 +167,9 @@ namespace Game.Tests
                 game.Until(() => StateOf(c) == State.Connected, "the approval");
             }
 
-            Rejected(game, port, "as it was already approved", c => { Approve(c); Send(c, new ConnectionApprovalRequest()); });
-            Rejected(game, port, "before the connection was approved", c => Send(c, enter));
-            Rejected(game, port, "as it was already in game", c =>
+            Rejected(game, port, "as it was already approved", NetworkStreamDisconnectReason.ApprovalFailure, c => { Approve(c); Send(c, new ConnectionApprovalRequest()); });
+            Rejected(game, port, "before the connection was approved", NetworkStreamDisconnectReason.InvalidRpc, c => Send(c, enter));
+            Rejected(game, port, "as it was already in game", NetworkStreamDisconnectReason.ApprovalFailure, c =>
             {
                 Approve(c);
                 Send(c, enter);

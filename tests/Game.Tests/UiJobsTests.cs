@@ -113,5 +113,23 @@ namespace Game.Tests
             Assert.Equal("UI [UI] None True", Maps());
             Assert.Null(InputSystem.actions.FindActionMap("Gameplay").devices);
         }
+
+        [Fact]
+        public void LeavingUiKeepsThePointerPositionThroughDeviceChangesAndNeedsNoMouse()
+        {
+            using var game = AtMainMenu();
+            game.Do("mouse -500 -300");
+            game.Frames(2);
+            var where = Mouse.current.position.ReadValue();
+            Input.Mode = Mode.None;
+            InputSystem.AddDevice(new Keyboard());
+            Input.Mode = Mode.UI;
+            Assert.Equal(where, Mouse.current.position.ReadValue());
+
+            InputSystem.RemoveDevice(Mouse.current);
+            Input.Mode = Mode.None;
+            Input.Mode = Mode.UI;
+            Assert.Equal("UI [UI] None True", Maps());
+        }
     }
 }

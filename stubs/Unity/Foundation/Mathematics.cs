@@ -89,7 +89,6 @@ namespace Unity.Mathematics
         public int x, y, z;
         public int3(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
         public static implicit operator float3(int3 v) => new float3(v.x, v.y, v.z);
-        public static implicit operator int3(UnityEngine.Vector3Int v) => new int3(v.x, v.y, v.z);
         public bool Equals(int3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is int3 v && Equals(v);
         public override int GetHashCode() => (int)math.hash(this);

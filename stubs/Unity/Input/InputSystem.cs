@@ -69,6 +69,17 @@ namespace UnityEngine.InputSystem
             RaiseDeviceChange(device, InputDeviceChange.Added);
         }
 
+        public static void RemoveDevice(InputDevice device)
+        {
+            if (!s_Devices.Remove(device)) return;
+            device.added = false;
+            if (Keyboard.current == device) Keyboard.current = null;
+            if (Mouse.current == device) Mouse.current = null;
+            if (Pointer.current == device) Pointer.current = null;
+            s_Devices.LastOrDefault(d => d.GetType() == device.GetType())?.MakeCurrent();
+            RaiseDeviceChange(device, InputDeviceChange.Removed);
+        }
+
         static void RaiseDeviceChange(InputDevice device, InputDeviceChange change)
         {
             if (onDeviceChange == null) return;

@@ -48,13 +48,12 @@ namespace Unity.NetCode
 
     public struct UniqueInputTickMap : IComponentData
     {
-        public NativeParallelHashMap<NetworkTick, NetworkTick>.ParallelWriter Value;
-        internal NativeParallelHashMap<NetworkTick, NetworkTick> Map;
+        public NativeParallelHashMap<NetworkTick, NetworkTick> Value;
     }
 
     public enum NetworkStreamDisconnectReason : byte
     {
-        ConnectionClose, Timeout, MaxConnectionAttempts, ClosedByRemote, BadProtocolVersion, InvalidRpc, AuthenticationFailure, ProtocolError
+        ConnectionClose, Timeout, MaxConnectionAttempts, ClosedByRemote, BadProtocolVersion, InvalidRpc, AuthenticationFailure, ProtocolError, ApprovalFailure
     }
 
     public struct NetworkId : IComponentData { public int Value; public override string ToString() => $"NetworkId[{Value}]"; }

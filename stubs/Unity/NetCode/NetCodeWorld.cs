@@ -58,7 +58,7 @@ namespace Unity.NetCode
                     ConvertToInterpolatedQueue = new NativeQueue<ConvertPredictionEntry>(Allocator.Persistent),
                 });
                 var map = new NativeParallelHashMap<NetworkTick, NetworkTick>(256, Allocator.Persistent);
-                em.SetComponentData(em.CreateEntity(typeof(UniqueInputTickMap)), new UniqueInputTickMap { Value = map.AsParallelWriter(), Map = map });
+                em.SetComponentData(em.CreateEntity(typeof(UniqueInputTickMap)), new UniqueInputTickMap { Value = map });
             }
         }
 
@@ -383,7 +383,7 @@ namespace Unity.NetCode
 
         internal void CopyInputs()
         {
-            foreach (var e in Entities(typeof(UniqueInputTickMap))) EM.GetComponentData<UniqueInputTickMap>(e).Map.Clear();
+            foreach (var e in Entities(typeof(UniqueInputTickMap))) EM.GetComponentData<UniqueInputTickMap>(e).Value.Clear();
             if (TimeEntity == Entity.Null) return;
             var tick = EM.GetComponentData<NetworkTime>(TimeEntity).InputTargetTick;
             foreach (var e in Entities(typeof(GhostOwnerIsLocal), typeof(GhostInstance)))

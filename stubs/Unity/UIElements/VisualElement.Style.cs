@@ -58,7 +58,8 @@ namespace UnityEngine.UIElements
             return new Color(0, 0, 0, 1);
         }
 
-        internal float ResolvedOpacity() => m_Panel != null && !float.IsNaN(m_ShownOpacity) ? m_ShownOpacity : Computed("opacity", 1f);
+        // An element outside a panel has no resolved style yet, so it reads the default.
+        internal float ResolvedOpacity() => m_Panel == null ? 1f : !float.IsNaN(m_ShownOpacity) ? m_ShownOpacity : Computed("opacity", 1f);
 
         internal void ResetTransitionState() { m_ShownOpacity = m_OpacityTarget = float.NaN; m_TrRunning = false; }
 

@@ -24,7 +24,7 @@ namespace Experimental.ManyObjects.Authoring
                 AddComponent(entity, new ObjectSpawner
                 {
                     Prefab = GetEntity(authoring.prefab, TransformUsageFlags.Dynamic),
-                    GridSize = authoring.gridSize,
+                    GridSize = new int3(authoring.gridSize.x, authoring.gridSize.y, authoring.gridSize.z),
                     SpawnOffset = authoring.spawnOffset
                 });
             }

@@ -119,12 +119,15 @@ namespace Game.Modules.Input
                         // Clearing devices removes any non-pointer filter left by GameplayUI.
                         Gameplay.devices = null;
 
+                        // Remembers where a free pointer was so returning to UI can put it back; a
+                        // cursor already locked, or no mouse, keeps the position saved before.
+                        if (Cursor.lockState != CursorLockMode.Locked && Mouse.current != null)
+                        {
+                            _savedMousePosition = new Vector2(Mouse.current.position.x.value, Mouse.current.position.y.value);
+                        }
+
                         Cursor.lockState = CursorLockMode.Locked;
                         Cursor.visible = false;
-
-                        // Remembers where the pointer was so returning to UI can put it back;
-                        // Mouse.current must exist here.
-                        _savedMousePosition = new Vector2(Mouse.current.position.x.value, Mouse.current.position.y.value);
                         break;
                     }
 
@@ -146,7 +149,7 @@ namespace Game.Modules.Input
                         {
                             // Falls back to screen centre, e.g. 1920x1080 gives (960, 540), when
                             // no position was saved.
-                            Mouse.current.WarpCursorPosition(_savedMousePosition ?? new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+                            Mouse.current?.WarpCursorPosition(_savedMousePosition ?? new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
                             _savedMousePosition = null;
                         }
 
@@ -193,7 +196,7 @@ namespace Game.Modules.Input
 
                         if (Cursor.lockState == CursorLockMode.Locked)
                         {
-                            Mouse.current.WarpCursorPosition(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+                            Mouse.current?.WarpCursorPosition(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
                         }
 
                         Cursor.lockState = CursorLockMode.None;

@@ -133,7 +133,7 @@ namespace Game.Modules.Session.Systems
         {
             ecb.AddComponent(connection, new NetworkStreamRequestDisconnect
             {
-                Reason = NetworkStreamDisconnectReason.BadProtocolVersion
+                Reason = NetworkStreamDisconnectReason.ApprovalFailure
             });
         }
 

@@ -174,6 +174,9 @@ public class ApplicationView : UxmlTemplateView, IDisposable
     {
         if (notification != null)
         {
+            // A new alert replaces any still showing, so only one is open and tracked.
+            _notificationModal?.Dismiss();
+
             // The screens are disabled while the alert is open and re-enabled when it is
             // dismissed.
             _screenHost.SetEnabled(false);

@@ -15,6 +15,7 @@ namespace Game.Modules.UI.Session
         readonly SessionViewModel _viewModel;
         readonly SessionMenuView _sessionMenuView;
         readonly GameplayView _gameplayView;
+        bool _isSessionMenuOpen;
 
         public SessionView(SessionViewModel viewModel, SessionMenuView sessionMenuView, GameplayView gameplayView, UITemplates templates)
             : base(templates.Session)
@@ -36,9 +37,11 @@ namespace Game.Modules.UI.Session
 
         void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(SessionViewModel.IsSessionMenuOpen))
+            // The view model raises this for every state change, so only a changed value acts.
+            if (e.PropertyName == nameof(SessionViewModel.IsSessionMenuOpen) && _viewModel.IsSessionMenuOpen != _isSessionMenuOpen)
             {
-                if (_viewModel.IsSessionMenuOpen)
+                _isSessionMenuOpen = _viewModel.IsSessionMenuOpen;
+                if (_isSessionMenuOpen)
                 {
                     _sessionMenuView.Open();
                     // Focus moves so navigation cancel reaches the menu, and back to gameplay when

@@ -59,10 +59,11 @@ namespace Game.Modules.UI.Session.SessionMenu
             SetEnabled(false);
             _sessionMenu.AddToClassList("is-hidden");
 
-            // Without a parent no transition runs, so the hide is finished directly.
+            // Without a parent no transition runs and no style is resolved, so the hide is
+            // finished directly.
             if (parent == null)
             {
-                OnSessionMenuTransitionEnd();
+                _sessionMenu.style.display = DisplayStyle.None;
             }
         }
 

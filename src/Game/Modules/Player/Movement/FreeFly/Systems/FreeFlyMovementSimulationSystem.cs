@@ -79,7 +79,7 @@ namespace Game.Modules.Player.Movement.FreeFly.Systems
 				addSpeed = math.min(addSpeed, fFlyProps.ValueRO.Acceleration * deltaTime * wishSpeed);
 
 				if (addSpeed > 0)
-					state_.ValueRW.Velocity += addSpeed * deltaTime * (wishDir ? math.normalize(wishAccel) : 1);
+					state_.ValueRW.Velocity += addSpeed * (wishDir ? math.normalize(wishAccel) : 1);
 
 				// Per-axis clamp, so the diagonal speed can exceed MaxSpeed by up to sqrt(3).
 				state_.ValueRW.Velocity = math.clamp(

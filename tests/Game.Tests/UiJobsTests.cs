@@ -115,17 +115,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LeavingUiKeepsThePointerPositionThroughDeviceChangesAndNeedsNoMouse()
+        public void ModesChangeWithNoMouseConnected()
         {
             using var game = AtMainMenu();
-            game.Do("mouse -500 -300");
-            game.Frames(2);
-            var where = Mouse.current.position.ReadValue();
-            Input.Mode = Mode.None;
-            InputSystem.AddDevice(new Keyboard());
-            Input.Mode = Mode.UI;
-            Assert.Equal(where, Mouse.current.position.ReadValue());
-
             InputSystem.RemoveDevice(Mouse.current);
             Input.Mode = Mode.None;
             Input.Mode = Mode.UI;

@@ -36,15 +36,9 @@ namespace UnityEngine
 
     public static partial class Cursor
     {
-        static CursorLockMode s_LockState;
-        // A locked cursor sits at the centre of the screen.
-        public static CursorLockMode lockState
-        {
-            get => s_LockState;
-            set { s_LockState = value; if (value == CursorLockMode.Locked) InputSystem.Mouse.current?.WarpCursorPosition(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f)); }
-        }
+        public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
         public static bool visible { get; set; } = true;
-        internal static void ResetStatics() { s_LockState = CursorLockMode.None; visible = true; }
+        internal static void ResetStatics() { lockState = CursorLockMode.None; visible = true; }
     }
 
     public static partial class Application

@@ -135,7 +135,9 @@ namespace Game.Tests
             w.EntityManager.SetComponentData(e, rpc);
         }
 
-        static State StateOf(World w) => w.EntityManager.CreateEntityQuery(typeof(ConnectionState)).GetSingleton<ConnectionState>().CurrentState;
+        static ConnectionState Connection(World w) => w.EntityManager.CreateEntityQuery(typeof(ConnectionState)).GetSingleton<ConnectionState>();
+
+        static State StateOf(World w) => Connection(w).CurrentState;
 
         static void Rejected(GameRun game, ushort port, string warning, NetworkStreamDisconnectReason reason, Action<World> act)
         {
@@ -149,7 +151,7 @@ namespace Game.Tests
                 act(client);
                 game.Until(() => StateOf(client) == State.Disconnected, $"the rejection ({warning})");
                 Assert.Contains(warning, game.Log);
-                Assert.Equal(reason, client.EntityManager.CreateEntityQuery(typeof(ConnectionState)).GetSingleton<ConnectionState>().DisconnectReason);
+                Assert.Equal(reason, Connection(client).DisconnectReason);
                 game.Until(() => All(Named("ServerWorld"), typeof(NetworkStreamConnection)).Length == 1, "the server closing the connection");
             }
             finally { client.Dispose(); }

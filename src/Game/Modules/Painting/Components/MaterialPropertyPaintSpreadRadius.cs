@@ -1,0 +1,12 @@
+namespace Game.Modules.Painting.Components
+{
+    [global::Unity.Rendering.MaterialProperty(
+        "_PaintSpreadRadius"
+    )]
+    public struct MaterialPropertyPaintSpreadRadius :
+        global::Unity.Entities.IComponentData,
+        global::Unity.Entities.IQueryTypeParameter
+    {
+        public float Value;
+    }
+}

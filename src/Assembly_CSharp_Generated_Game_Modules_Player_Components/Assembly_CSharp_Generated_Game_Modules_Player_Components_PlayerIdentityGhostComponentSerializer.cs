@@ -8,7 +8,6 @@ using Unity.NetCode;
 using Unity.NetCode.LowLevel.Unsafe;
 using Unity.Profiling;
 using Game.Modules.Player.Components;
-using Game.Modules.Player.Components;
 namespace Assembly_CSharp_Generated_Game_Modules_Player_Components
 {
     /// <summary>

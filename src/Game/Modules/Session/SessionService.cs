@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Game.Modules.Application;
 using Game.Modules.Core.ErrorHandling;
 using Game.Modules.Core.NetCode;
 using Game.Modules.Input;
@@ -248,7 +249,7 @@ namespace Game.Modules.Session
         {
             // Falls back to port 7979 when the address has no port. Hosting always passes an
             // explicit port, so the local client joins the chosen port.
-            var serverAddress = ServerAddress.TryParse(address, 7979, out var result)
+            var serverAddress = ServerAddress.TryParse(address, ApplicationConstants.DefaultServerPort, out var result)
                 ? result
                 : throw new InvalidOperationException($"Failed to parse server address: {address}");
             var serverEndpoint = await serverAddress.ResolveAsync();

@@ -3,17 +3,17 @@ namespace System.Runtime.CompilerServices
 {
     internal class IgnoresAccessChecksToAttribute : Attribute
     {
-        private readonly string _backing;
+        private readonly string _assemblyName;
 
         /// <summary>
         /// Keeps the assembly name passed in; the attribute is matched by type name, so it is
         /// declared here rather than referenced from another library.
         /// </summary>
-        public IgnoresAccessChecksToAttribute(string b)
+        public IgnoresAccessChecksToAttribute(string assemblyName)
         {
-            this._backing = b;
+            this._assemblyName = assemblyName;
         }
 
-        internal string AssemblyName { get { return this._backing; } }
+        internal string AssemblyName { get { return this._assemblyName; } }
     }
 }

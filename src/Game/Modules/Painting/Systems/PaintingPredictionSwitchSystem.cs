@@ -100,7 +100,7 @@ namespace Game.Modules.Painting.Systems {
             var keyValueArrays = _predictedEntities.GetKeyValueArrays(Allocator.Temp);
             for (int i = 0; i < keyValueArrays.Length; i++) {
                 var entity = keyValueArrays.Keys[i];
-                var state1 = keyValueArrays.Values[i];
+                var predictionState = keyValueArrays.Values[i];
                 // Entries for destroyed entities are dropped so the map does not keep growing.
                 if (!state.EntityManager.DoesEntityExist(entity)) {
                     _predictedEntities.Remove(entity);
@@ -124,7 +124,7 @@ namespace Game.Modules.Painting.Systems {
                         );
                         _predictedEntities.Remove(entity);
                     }
-                } else if (state1.Reason == PredictionReason.RequestedToBePredicted) {
+                } else if (predictionState.Reason == PredictionReason.RequestedToBePredicted) {
                     // An entity queued for prediction this frame has not become a PredictedGhost
                     // yet, so skipping it keeps it from being sent straight back to interpolation.
                     if (entity == requestedToBePredicted)
@@ -136,14 +136,12 @@ namespace Game.Modules.Painting.Systems {
                         }
                     );
                     _predictedEntities.Remove(entity);
-                } else if (state1.Reason == PredictionReason.PaintedLocally) {
+                } else if (predictionState.Reason == PredictionReason.PaintedLocally) {
                     var paintingState    = state.EntityManager.GetComponentData<PaintingState>(entity);
                     var snapshot = state.EntityManager.GetComponentData<PaintingSnapshotData>(entity);
-                    var state1Original   = paintingState;
-                    var state2           = snapshot.State;
                     // A match means the server has confirmed what the client predicted locally;
                     // until then the entity stays predicted.
-                    if (state1Original.Equals(state2)) {
+                    if (paintingState.Equals(snapshot.State)) {
                         // One tick after the snapshot that matched, e.g. snapshot tick 100 gives a
                         // switch once the interpolation tick is newer than 101.
                         var tick = snapshot.Tick;
@@ -153,11 +151,11 @@ namespace Game.Modules.Painting.Systems {
                             SafeToSwitchToInterpolationTick = tick,
                         };
                     }
-                } else if (state1.Reason == PredictionReason.WaitingForSafeTickToSwitchToInterpolation) {
+                } else if (predictionState.Reason == PredictionReason.WaitingForSafeTickToSwitchToInterpolation) {
                     // Waits until the interpolation timeline has passed the confirmed snapshot
                     // tick, so the interpolated view already holds the confirmed state when the
                     // switch happens and does not jump back.
-                    if (networkTime.InterpolationTick.IsNewerThan(state1.SafeToSwitchToInterpolationTick)) {
+                    if (networkTime.InterpolationTick.IsNewerThan(predictionState.SafeToSwitchToInterpolationTick)) {
                         switchingQueues.ValueRW.ConvertToInterpolatedQueue.Enqueue(
                             new ConvertPredictionEntry {
                                 TargetEntity = entity,

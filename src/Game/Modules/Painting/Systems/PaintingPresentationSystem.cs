@@ -7,7 +7,6 @@ using Unity.Mathematics;
 using Unity.Scenes;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UCPC = Game.Modules.Painting.Components.PaintingConfiguration;
 
 namespace Game.Modules.Painting.Systems
 {
@@ -20,7 +19,7 @@ namespace Game.Modules.Painting.Systems
         {
             // The system skips its update entirely until a PaintingConfiguration singleton exists,
             // so nothing is refreshed before the painting setup is present.
-            state.RequireForUpdate<UCPC>();
+            state.RequireForUpdate<PaintingConfiguration>();
         }
 
         [BurstCompile]
@@ -38,7 +37,7 @@ namespace Game.Modules.Painting.Systems
         [BurstCompile]
         public void OnUpdate(ref SystemState state)
         {
-            var configuration = SystemAPI.GetSingleton<UCPC>();
+            var configuration = SystemAPI.GetSingleton<PaintingConfiguration>();
 
             // we loop through to change the values on the entities here
             foreach (var (baseColor, color, spreadOrigin, spreadRadius, paintingState) 

@@ -1,3 +1,4 @@
+using Game.Modules.Application;
 using Game.Modules.Core.NetCode;
 using Game.Modules.UI.Common;
 using Unity.AppUI.UI;
@@ -22,7 +23,7 @@ namespace Game.Modules.UI.MainMenu
 
             // Default port shown on first open; the join field uses the same value as its fallback
             // port.
-            portField.value = 7979;
+            portField.value = ApplicationConstants.DefaultServerPort;
             // Keeps Start disabled while the typed port is outside 1 to 65535, so the ushort cast
             // on click cannot wrap.
             portField.RegisterValueChangingCallback((evt) => startButton.SetEnabled(evt.newValue is >= 1 and <= ushort.MaxValue));
@@ -35,7 +36,7 @@ namespace Game.Modules.UI.MainMenu
             {
                 // Connect is enabled only while the address parses, with 7979 assumed when no port
                 // is given.
-                var valid = ServerAddress.TryParse(value, 7979, out _);
+                var valid = ServerAddress.TryParse(value, ApplicationConstants.DefaultServerPort, out _);
                 connectButton.SetEnabled(valid);
                 return valid;
             };

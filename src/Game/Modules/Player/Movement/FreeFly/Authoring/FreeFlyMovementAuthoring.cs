@@ -15,7 +15,7 @@ namespace Game.Modules.Player.Movement.FreeFly.Authoring
 		/// </summary>
 		public float stopSpeed = 0.0254f;
 
-		private class FreeLookSpectatorAuthoringBaker : Baker<FreeFlyMovementAuthoring>
+		private class FreeFlyMovementAuthoringBaker : Baker<FreeFlyMovementAuthoring>
 		{
 			public override void Bake(FreeFlyMovementAuthoring authoring)
 			{

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EngineJobsTests
+    public class EngineTests
     {
         [Fact]
         public void StartUpMakesTheLocalWorldAndFixesTheCultureBeforeTheSceneWakes()

@@ -22,7 +22,7 @@ using static Unity.NetCode.ConnectionState;
 
 namespace Game.Tests
 {
-    public class GameplayJobsTests
+    public class GameplayTests
     {
         static GameRun Host(out ushort port)
         {

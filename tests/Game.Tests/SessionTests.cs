@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class SessionJobsTests
+    public class SessionTests
     {
         static T Service<T>() where T : class => GameApp.current.services.GetRequiredService<T>();
 

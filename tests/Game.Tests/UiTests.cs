@@ -14,7 +14,7 @@ using Mode = Game.Modules.Input.InputService.InputMode;
 
 namespace Game.Tests
 {
-    public class UiJobsTests
+    public class UiTests
     {
         static T Q<T>(string name) where T : VisualElement => GameApp.current.rootVisualElement.Q<T>(name);
         static T Service<T>() where T : class => GameApp.current.services.GetRequiredService<T>();
